@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace Neocognitron
+{
+    [Serializable()]
+    public class StorePatterns
+    {
+        static List<Pattern> m_data;
+
+        public List<Pattern> Data
+        {
+            get
+            {
+                return m_data;
+            }
+            set
+            {
+                m_data = value;
+            }
+        }
+        
+        public StorePatterns()
+        {
+            if (m_data == null)
+            {
+                m_data = new List<Pattern>();
+            }
+        }
+    }
+}
