@@ -22,7 +22,7 @@ namespace Neocognitron
 		private System.Windows.Forms.MenuItem mnuItemSave;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
 		private System.Windows.Forms.MainMenu mainMenu1;
-		public Layer.CustomColors m_bckgrndColor = Layer.CustomColors.Black;
+		public Layer.CustomColors m_bckgrndColor = Layer.CustomColors.none;
 		public double[,] Data
 		{
 			get 

@@ -398,6 +398,97 @@ namespace Neocognitron
 		}
 		#endregion
 
+		#region computing helpers of the planes
+		protected void SetInputs(params double[][,] anInputs)
+		{
+			m_InputData = new ArrayList(anInputs);
+		}
+
+		protected static double[,] ToArray(List<double> aList)
+		{
+			double[,] res;
+			New2DArrayFromList(out res, aList);
+			return res;
+		}
+
+		/// <summary>
+		/// The output as a square array; a layer that was never computed is computed first.
+		/// </summary>
+		protected double[,] OutputArray()
+		{
+			return ToArray(OutputList());
+		}
+
+		protected List<double> OutputList()
+		{
+			if (m_OutputData == null)
+				ComputeLayer();
+			return m_OutputData;
+		}
+
+		/// <summary>
+		/// Sets the output to aCell(row, col) for every cell of the plane.
+		/// </summary>
+		protected void SetOutput(Func<int, int, double> aCell)
+		{
+			double[,] res = new double[m_size, m_size];
+			for (int i = 0; i < m_size; i++)
+				for (int j = 0; j < m_size; j++)
+					res[i, j] = aCell(i, j);
+			NewListFrom2DArray(out m_OutputData, res);
+		}
+
+		/// <summary>
+		/// WindowSum over every input plane with the same weights.
+		/// </summary>
+		protected double InputsSum(double[,] aWeight, int aRow, int aCol, bool aSquare)
+		{
+			double sum = 0;
+			if (m_InputData != null)
+				foreach (object input in m_InputData)
+					sum += WindowSum(input as double[,], aWeight, aRow, aCol, aSquare);
+			return sum;
+		}
+
+		/// <summary>
+		/// Sum of aWeight(v) * anInput(aRow+v) over the weight window, with the input values squared
+		/// when aSquare is set; cells beyond the input count as zero.
+		/// </summary>
+		protected static double WindowSum(double[,] anInput, double[,] aWeight, int aRow, int aCol, bool aSquare)
+		{
+			double sum = 0;
+			if (anInput == null || aWeight == null)
+				return sum;
+			int rows = Math.Min(aWeight.GetLength(0), anInput.GetLength(0) - aRow);
+			int cols = Math.Min(aWeight.GetLength(1), anInput.GetLength(1) - aCol);
+			for (int i = 0; i < rows; i++)
+			{
+				for (int j = 0; j < cols; j++)
+				{
+					double u = anInput[aRow + i, aCol + j];
+					sum += aWeight[i, j] * (aSquare ? u * u : u);
+				}
+			}
+			return sum;
+		}
+
+		/// <summary>
+		/// Default C and D weights: positive, largest at the centre, falling outward, summing to 1.
+		/// </summary>
+		protected static double[,] DefaultWindow(int aSide)
+		{
+			double[,] res = new double[aSide, aSide];
+			double c = (aSide - 1) / 2.0, sum = 0;
+			for (int i = 0; i < aSide; i++)
+				for (int j = 0; j < aSide; j++)
+					sum += res[i, j] = Math.Pow(0.7, Math.Sqrt((i - c) * (i - c) + (j - c) * (j - c)));
+			for (int i = 0; i < aSide; i++)
+				for (int j = 0; j < aSide; j++)
+					res[i, j] /= sum;
+			return res;
+		}
+		#endregion
+
 		private void SetEmptyWeight()
 		{
 			// stor an empty array 

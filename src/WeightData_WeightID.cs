@@ -158,13 +158,13 @@ namespace Neocognitron
 
     /// <summary>
     /// The id has the form type_fromLayerStage_fromIndex_toLayerStage_toIndex. The source layer
-    /// normally belongs to the previous stage, so its stage is one lower; wD, wB and wA from lU0
+    /// normally belongs to the previous stage, so its stage is one lower; wD, wB and wA from Uc0
     /// use the same stage on both sides.
     /// </summary>
     public static String CreateId(FullWeightId aWeightId)
     {
       int stageIndex = aWeightId.stageIndex-1;
-      if ((aWeightId.weightsType == WeightType.wD) || (aWeightId.weightsType == WeightType.wB) || ((aWeightId.weightsType == WeightType.wA)&&(aWeightId.fromLayer == Neocognitron.Layer.LayerType.lU0)))
+      if ((aWeightId.weightsType == WeightType.wD) || (aWeightId.weightsType == WeightType.wB) || ((aWeightId.weightsType == WeightType.wA)&&(aWeightId.fromLayer == Neocognitron.Layer.LayerType.Uc0)))
       {
         stageIndex = aWeightId.stageIndex;
       }
