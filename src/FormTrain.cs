@@ -327,9 +327,10 @@ namespace Neocognitron
 
         void InitLearn()
         {
-            // The copy is shallow: the array objects inside the table are shared, so restoring it
-            // only works where training replaces entries rather than changing arrays in place.
-            m_weightsTemp = ( Hashtable )Layer.WeightsStore.Weights.Clone();
+            // Each entry is copied, since training updates and clears the stored entries in place.
+            m_weightsTemp = new Hashtable();
+            foreach( DictionaryEntry entry in Layer.WeightsStore.Weights )
+                m_weightsTemp.Add( entry.Key, ( ( WeightData )entry.Value ).Clone() );
             m_OutputCoupledStore = new List< int >();
 
             CreatePatternsList();

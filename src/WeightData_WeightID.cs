@@ -54,6 +54,15 @@ namespace Neocognitron
       m_Data = new double[m_size,m_size];
     }
 
+    /// <summary>
+    /// A copy of the entry; it shares the matrix, which updating or clearing the entry replaces
+    /// rather than changes.
+    /// </summary>
+    public WeightData Clone()
+    {
+      return (WeightData)MemberwiseClone();
+    }
+
     public override string  ToString()
     {
       return id.ToString();

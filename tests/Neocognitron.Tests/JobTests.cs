@@ -1,0 +1,359 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using Neocognitron;
+using Xunit;
+
+namespace Neocognitron.Tests
+{
+    /// <summary>
+    /// One test a job that the menus, toolbar, buttons and mouse offer.
+    /// </summary>
+    public class JobTests
+    {
+        [Fact]
+        public void StartShowsTheXAndRefreshComputesTheStages()
+        {
+            Net.Reset();
+            using (FormMain form = new FormMain())
+            {
+                Net.Click(form, "btnRefresh_Click");
+
+                double[,] ug0 = Net.Field<LayerUG>(form, "myUG0").GetOArray();
+                Assert.True(ug0[2, 2] > 0);
+                Assert.Equal(0, ug0[2, 12]);
+                ArrayList uc1 = Net.Field<Stage>(form, "myStage1").GetOutputArrays();
+                Assert.Equal(10, uc1.Count);
+                int answering = 0;
+                foreach (double[,] plane in uc1)
+                    if (Net.Sum(plane) > 0)
+                        answering++;
+                Assert.InRange(answering, 1, 9);
+                Assert.Equal(2, Net.Field<Stage>(form, "myStage3").GetOutputArrays().Count);
+            }
+        }
+
+        [Fact]
+        public void StructureOkRebuildsTheNetworkAndCancelKeepsTheStore()
+        {
+            Net.Reset();
+            using (FormMain form = new FormMain())
+            {
+                using (Structure dlg = new Structure())
+                {
+                    Net.Field<DataSet>(dlg, "ds").Tables[0].Rows[2]["Planes:"] = 7;
+                }
+                Assert.Equal(10, Layer.StructStore.Data[2].initNumber);
+
+                using (Structure dlg = new Structure())
+                {
+                    Net.Field<DataSet>(dlg, "ds").Tables[0].Rows[2]["Planes:"] = 4;
+                    Net.Click(dlg, "btnOk_Click");
+                    Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                    Net.Call(form, "GenerateNewNeocognitron", dlg.Data);
+                }
+                Assert.Equal(4, Layer.StructStore.Data[2].initNumber);
+                List<Stage> stages = Net.Stages(form);
+                Assert.Equal(3, stages.Count);
+                Assert.Equal(4, stages[0].UsCount);
+
+                stages[1].AddUsAndUc();
+                Structure.ActualizeStruct(stages);
+                Assert.Equal(22, Layer.StructStore.Data[4].initNumber);
+                Assert.Equal(22, Layer.StructStore.Data[5].initNumber);
+            }
+        }
+
+        [Fact]
+        public void SetInputReturnsTheDrawnCellsAndLeavesTheGivenListAlone()
+        {
+            List<double> given = new List<double>(new double[25]);
+            using (FormSetInput dlg = new FormSetInput(5))
+            {
+                dlg.SetGridData(given);
+                int cell = 360 / 5;
+                Net.Call(dlg, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 8 + 3 * cell + 1, 8 + 2 * cell + 1, 0));
+                Net.Call(dlg, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 8 + 1, 8 + 1, 0));
+
+                List<double> edited = dlg.GetGridData();
+                Assert.Equal(1, edited[2 * 5 + 3]);
+                Assert.Equal(1, Net.Sum(Layer_ToArray(edited)));
+                Assert.Equal(0, given[2 * 5 + 3]);
+
+                Net.Call(dlg, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 8 + 3 * cell + 1, 8 + 2 * cell + 1, 0));
+                Assert.Equal(0, dlg.GetGridData()[2 * 5 + 3]);
+            }
+        }
+
+        static double[,] Layer_ToArray(List<double> aList)
+        {
+            double[,] res;
+            Layer.New2DArrayFromList(out res, aList);
+            return res;
+        }
+
+        [Fact]
+        public void PatternFileRoundTripAndForeignTypesAreRefused()
+        {
+            Net.Reset();
+            Net.AddPatterns();
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (FormPatternDlg dlg = new FormPatternDlg())
+                {
+                    dlg.SavePatterns(file);
+                }
+                Layer.PatternStore.Data = new List<Pattern>();
+                using (FormPatternDlg dlg = new FormPatternDlg())
+                {
+                    dlg.LoadPatterns(file);
+                    Net.Click(dlg, "btnOk_Click");
+                }
+                Assert.Equal(4, Layer.PatternStore.Data.Count);
+                Assert.Equal("pattern 3", Layer.PatternStore.Data[3].Name);
+                Assert.Equal(1, Layer.PatternStore.Data[3].ClassIndex);
+                Assert.Equal(Net.Shape(1, 6, 14, 14), Layer.PatternStore.Data[3].Data);
+
+                using (Stream fs = File.Create(file))
+                {
+                    new BinaryFormatter().Serialize(fs, new List<Version> { new Version(1, 0) });
+                }
+                using (FormPatternDlg dlg = new FormPatternDlg())
+                {
+                    Assert.Throws<SerializationException>(() => dlg.LoadPatterns(file));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void NewPatternIsDrawnAndNamedInTheGrid()
+        {
+            Net.Reset();
+            using (FormMain form = new FormMain())
+            using (FormPatternDlg dlg = new FormPatternDlg())
+            {
+                Net.Click(dlg, "btnNew_Click");
+                Net.Click(dlg, "btnNew_Click");
+                DataTable table = Net.Field<DataSet>(dlg, "ds").Tables["Patterns"];
+                table.Rows[1]["Name:"] = "cross";
+                table.Rows[1]["Class Index:"] = "1";
+                Net.Click(dlg, "btnOk_Click");
+
+                Assert.Equal(2, Layer.PatternStore.Data.Count);
+                Assert.Equal("cross", Layer.PatternStore.Data[1].Name);
+                Assert.Equal(1, Layer.PatternStore.Data[1].ClassIndex);
+                Assert.True(Layer.PatternStore.Data[0].TrainingSet);
+                Assert.Equal(29, Layer.PatternStore.Data[0].Data.GetLength(0));
+                Net.Call(form, "RefreshChooseInputComboBox");
+                Assert.Equal("cross", Net.Field<ToolStripComboBox>(form, "toolStripComboBox1").Items[1]);
+            }
+        }
+
+        [Fact]
+        public void TrainingOnTwoClassesRecognisesEach()
+        {
+            using (FormMain form = Net.Build())
+            {
+                Net.AddPatterns();
+                FormTrain dlg = Net.Train(form, true);
+
+                Assert.Matches(@"^\d\d:\d\d:\d\d\.\d\d\d$", Net.Field<TextBox>(dlg, "tbTime").Text);
+                Assert.Equal(new List<int> { 0, 0, 1, 1 }, Layer.OutCoupledStore.Data);
+                Assert.Equal(4, Net.Stages(form)[2].UsCount);
+                Assert.Equal(2, Net.Stages(form)[2].UcCount);
+                for (int i = 0; i < 4; i++)
+                {
+                    Net.ChooseInput(form, i);
+                    using (Result result = new Result(Net.Outputs(form)))
+                    {
+                        Assert.Equal((i / 2).ToString(), Net.Field<TextBox>(result, "tbWinner").Text);
+                    }
+                }
+                Net.SetField(form, "m_LayerU0", new List<double>(Layer_List(Net.Shape(0, 8, 12, 15))));
+                Net.Call(form, "InputChanged");
+                using (Result result = new Result(Net.Outputs(form)))
+                {
+                    Assert.Equal("0", Net.Field<TextBox>(result, "tbWinner").Text);
+                }
+                dlg.Dispose();
+            }
+        }
+
+        static List<double> Layer_List(double[,] anArray)
+        {
+            List<double> res;
+            Layer.NewListFrom2DArray(out res, anArray);
+            return res;
+        }
+
+        [Fact]
+        public void TrainCancelRestoresTheWeights()
+        {
+            using (FormMain form = Net.Build())
+            {
+                Net.AddPatterns();
+                FullWeightId[] ids;
+                Net.Stages(form)[1].GetWeightsName(0, WeightType.wB, out ids);
+                double before = Layer.WeightsStore.GetDataOfItemWeightB(ids[0]);
+
+                FormTrain dlg = new FormTrain(Net.Field<LayerUG>(form, "myUG0"), Net.Field<LayerUG>(form, "myUG1"), Net.Stages(form));
+                Net.Click(dlg, "btnTrain_Click");
+                Assert.True(Net.Field<System.Threading.Thread>(dlg, "trd").Join(60000));
+                Assert.NotEqual(before, Layer.WeightsStore.GetDataOfItemWeightB(ids[0]));
+                Net.Click(dlg, "btnCancel_Click");
+
+                Assert.Equal(DialogResult.Cancel, dlg.DialogResult);
+                Assert.Equal(before, Layer.WeightsStore.GetDataOfItemWeightB(ids[0]));
+                dlg.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ResultNamesTheWinnerAndStepsThroughItsPatterns()
+        {
+            Net.Reset();
+            Net.AddPatterns();
+            ArrayList outputs = new ArrayList { new double[,] { { 0.1 } }, new double[,] { { 0.3 } } };
+            using (Result result = new Result(outputs))
+            {
+                Assert.Equal("1", Net.Field<TextBox>(result, "tbWinner").Text);
+                Assert.Same(Layer.PatternStore.Data[2].Data, Net.Field<double[,]>(result, "m_winnerData"));
+                Net.Click(result, "btnNext_Click");
+                Assert.Same(Layer.PatternStore.Data[3].Data, Net.Field<double[,]>(result, "m_winnerData"));
+                Net.Click(result, "btnNext_Click");
+                Assert.Same(Layer.PatternStore.Data[2].Data, Net.Field<double[,]>(result, "m_winnerData"));
+                Net.Click(result, "btnPrevious_Click");
+                Assert.Same(Layer.PatternStore.Data[3].Data, Net.Field<double[,]>(result, "m_winnerData"));
+            }
+        }
+
+        [Fact]
+        public void ProjectRoundTripGivesTheSameResult()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                double[] trained;
+                using (FormMain form = Net.Build())
+                {
+                    Net.AddPatterns();
+                    Net.Train(form, true);
+                    Net.ChooseInput(form, 2);
+                    trained = Values(Net.Outputs(form));
+                    // File > Save Project
+                    Net.Call(form, "ActualizeStruct");
+                    new DataStore(Layer.StructStore.Data, Layer.OutCoupledStore.Data,
+                        Layer.PatternStore.Data, Layer.WeightsStore.Weights).SaveSettings(file);
+                }
+                Net.Reset();
+                using (FormMain form = new FormMain())
+                {
+                    // File > Open Project
+                    DataStore store = new DataStore(Layer.StructStore.Data, Layer.OutCoupledStore.Data,
+                        Layer.PatternStore.Data, Layer.WeightsStore.Weights);
+                    store.LoadSettings(file);
+                    Layer.StructStore.Data = store.AllSettings.NeoStructure;
+                    Layer.PatternStore.Data = store.AllSettings.Patterns;
+                    Layer.WeightsStore.Weights = store.AllSettings.Weights;
+                    Layer.OutCoupledStore.Data = store.AllSettings.OutCoupled;
+                    Net.Call(form, "GenerateNewNeocognitron", Layer.StructStore.Data);
+
+                    Assert.Equal(4, Layer.PatternStore.Data.Count);
+                    Net.ChooseInput(form, 2);
+                    Assert.Equal(trained, Values(Net.Outputs(form)));
+                    Assert.True(trained[1] > trained[0]);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        static double[] Values(ArrayList anOutputs)
+        {
+            double[] res = new double[anOutputs.Count];
+            for (int i = 0; i < res.Length; i++)
+                res[i] = ((double[,])anOutputs[i])[0, 0];
+            return res;
+        }
+
+        [Fact]
+        public void ClearABWeightsKeepsStageOneAndZeroesTheOthers()
+        {
+            using (FormMain form = Net.Build())
+            {
+                Net.AddPatterns();
+                Net.Train(form, true);
+                Net.Click(form, "mnuClearABWeights_Click");
+
+                FullWeightId[] a1, b1, a3, b3;
+                Net.Stages(form)[0].GetWeightsName(2, WeightType.wA, out a1);
+                Net.Stages(form)[0].GetWeightsName(2, WeightType.wB, out b1);
+                Net.Stages(form)[2].GetWeightsName(0, WeightType.wA, out a3);
+                Net.Stages(form)[2].GetWeightsName(0, WeightType.wB, out b3);
+                Assert.NotEqual(0, Net.Sum(Layer.WeightsStore.GetDataOfItem(a1[0])));
+                Assert.NotEqual(0, Layer.WeightsStore.GetDataOfItemWeightB(b1[0]));
+                foreach (FullWeightId id in a3)
+                    Assert.Equal(0, Net.Sum(Layer.WeightsStore.GetDataOfItem(id)));
+                Assert.Equal(0, Layer.WeightsStore.GetDataOfItemWeightB(b3[0]));
+                Assert.Equal(new double[] { 0, 0 }, Values(Net.Outputs(form)));
+            }
+        }
+
+        [Fact]
+        public void EditedWeightsReachTheStoreAndTheOutput()
+        {
+            Net.Reset();
+            using (FormMain form = new FormMain())
+            {
+                Net.Click(form, "btnRefresh_Click");
+                LayerUG ug = Net.Field<LayerUG>(form, "myUG0");
+                double before = Net.Sum(ug.GetOArray());
+
+                // Right click > Show A() > right click > Edit table > OK
+                Net.SetField(form, "contextTempPanel", ug);
+                Net.Click(form, "mnuItemWeightsA_Click");
+                FormInfoValues info = null;
+                foreach (Form f in Application.OpenForms)
+                    if (f is FormInfoValues)
+                        info = (FormInfoValues)f;
+                EventHandler edit = delegate
+                {
+                    foreach (Form f in new ArrayList(Application.OpenForms))
+                    {
+                        if (f is FormPanelEditor && f.Visible)
+                        {
+                            Net.Field<List<TextBox>>(f, "m_textboxes")[0].Text = "2.5";
+                            Net.Click(f, "btnOK_Click");
+                        }
+                    }
+                };
+                Application.Idle += edit;
+                try
+                {
+                    Net.Click(info, "mnuEdit_Click");
+                }
+                finally
+                {
+                    Application.Idle -= edit;
+                    info.Close();
+                }
+
+                Assert.Equal(2.5, ug.aG[0, 0]);
+                Net.Click(form, "btnRefresh_Click");
+                Assert.NotEqual(before, Net.Sum(ug.GetOArray()));
+            }
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using Neocognitron;
+using Xunit;
+
+// The program keeps its stores in static fields, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Neocognitron.Tests
+{
+    /// <summary>
+    /// Drives the program's forms as their menus and buttons do.
+    /// </summary>
+    static class Net
+    {
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        public static object Call(object anObject, string aMethod, params object[] anArgs)
+        {
+            return anObject.GetType().GetMethod(aMethod, All).Invoke(anObject, anArgs);
+        }
+
+        public static void Click(object aForm, string aHandler)
+        {
+            Call(aForm, aHandler, null, EventArgs.Empty);
+        }
+
+        public static T Field<T>(object anObject, string aField)
+        {
+            return (T)anObject.GetType().GetField(aField, All).GetValue(anObject);
+        }
+
+        public static void SetField(object anObject, string aField, object aValue)
+        {
+            anObject.GetType().GetField(aField, All).SetValue(anObject, aValue);
+        }
+
+        /// <summary>
+        /// Empties the stores as a new start of the program leaves them.
+        /// </summary>
+        public static void Reset()
+        {
+            Layer.WeightsStore.Weights = new Hashtable();
+            Layer.PatternStore.Data = new List<Pattern>();
+            Layer.OutCoupledStore.Data = null;
+            new StoreOutputCoupled();
+            Layer.StructStore.Data = null;
+            new StoreStructure();
+        }
+
+        /// <summary>
+        /// The main form with a network built by Train > Structure, whose last stage starts
+        /// with one Us and one Uc plane.
+        /// </summary>
+        public static FormMain Build()
+        {
+            Reset();
+            FormMain form = new FormMain();
+            using (Structure dlg = new Structure())
+            {
+                Field<System.Data.DataSet>(dlg, "ds").Tables[0].Rows[6]["Planes:"] = 1;
+                Field<System.Data.DataSet>(dlg, "ds").Tables[0].Rows[7]["Planes:"] = 1;
+                Click(dlg, "btnOk_Click");
+                Call(form, "GenerateNewNeocognitron", dlg.Data);
+            }
+            return form;
+        }
+
+        public static List<Stage> Stages(FormMain aForm)
+        {
+            return Field<List<Stage>>(aForm, "m_Stages");
+        }
+
+        /// <summary>
+        /// An X (kind 0) or a cross (kind 1) of half size aHalf around (aRow, aCol) on 29 x 29.
+        /// </summary>
+        public static double[,] Shape(int aKind, int aHalf, int aRow, int aCol)
+        {
+            double[,] res = new double[29, 29];
+            for (int t = -aHalf; t <= aHalf; t++)
+            {
+                if (aKind == 0)
+                {
+                    res[aRow + t, aCol + t] = 1;
+                    res[aRow + t, aCol - t] = 1;
+                }
+                else
+                {
+                    res[aRow, aCol + t] = 1;
+                    res[aRow + t, aCol] = 1;
+                }
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// Two training patterns of each class: X (class 0) and cross (class 1).
+        /// </summary>
+        public static void AddPatterns()
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                Pattern p = new Pattern("pattern " + i, i, i / 2, true);
+                p.Data = Shape(i / 2, i % 2 == 0 ? 9 : 6, 14, 14);
+                Layer.PatternStore.Data.Add(p);
+            }
+        }
+
+        /// <summary>
+        /// Train > Train, the Train button, then OK once the training thread has ended.
+        /// </summary>
+        public static FormTrain Train(FormMain aForm, bool anOk)
+        {
+            FormTrain dlg = new FormTrain(Field<LayerUG>(aForm, "myUG0"), Field<LayerUG>(aForm, "myUG1"), Stages(aForm));
+            Click(dlg, "btnTrain_Click");
+            Assert.True(Field<Thread>(dlg, "trd").Join(60000));
+            Click(dlg, anOk ? "btnOK_Click" : "btnCancel_Click");
+            Call(aForm, "OnStageResize");
+            Call(aForm, "InputChanged");
+            return dlg;
+        }
+
+        /// <summary>
+        /// Chooses a stored pattern in the toolbar's "Choose input" box.
+        /// </summary>
+        public static void ChooseInput(FormMain aForm, int anIndex)
+        {
+            Call(aForm, "RefreshChooseInputComboBox");
+            Field<System.Windows.Forms.ToolStripComboBox>(aForm, "toolStripComboBox1").SelectedIndex = anIndex;
+            Click(aForm, "toolStripComboBox1_DropDownClosed");
+        }
+
+        /// <summary>
+        /// The outputs of the last stage, as View > Result reads them.
+        /// </summary>
+        public static ArrayList Outputs(FormMain aForm)
+        {
+            List<Stage> stages = Stages(aForm);
+            return stages[stages.Count - 1].GetOutputArrays();
+        }
+
+        public static double Sum(double[,] anArray)
+        {
+            double sum = 0;
+            foreach (double d in anArray)
+                sum += d;
+            return sum;
+        }
+    }
+}
