@@ -179,7 +179,7 @@ namespace Neocognitron.Tests
                         Assert.Equal((i / 2).ToString(), Net.Field<TextBox>(result, "tbWinner").Text);
                     }
                 }
-                Net.SetField(form, "m_LayerU0", new List<double>(Layer_List(Net.Shape(0, 8, 12, 15))));
+                Net.SetField(form, "m_LayerU0", Layer_List(Net.Shape(0, 8, 12, 15)));
                 Net.Call(form, "InputChanged");
                 using (Result result = new Result(Net.Outputs(form)))
                 {
@@ -354,6 +354,79 @@ namespace Neocognitron.Tests
                 Net.Click(form, "btnRefresh_Click");
                 Assert.NotEqual(before, Net.Sum(ug.GetOArray()));
             }
+        }
+
+        [Fact]
+        public void SelectivityBoxesReachTheStagesOnRefresh()
+        {
+            using (FormMain form = Net.Build())
+            {
+                Net.SetField(form, "m_LayerU0", Layer_List(Settings.test_U0_patternX));
+                // The boxes show the stages' selectivity once the form is painted.
+                foreach (string box in new[] { "tbSel1", "tbSel2", "tbSel3" })
+                    Net.Field<TextBox>(form, box).Text = "2";
+                Net.Click(form, "btnRefresh_Click");
+                double[,] before = Net.Stages(form)[0].GetOutputArrays()[2] as double[,];
+                Net.Field<TextBox>(form, "tbSel1").Text = "0.5";
+                Net.Click(form, "btnRefresh_Click");
+
+                Assert.Equal(0.5, Net.Stages(form)[0].Selectivity);
+                Assert.Equal(2, Net.Stages(form)[1].Selectivity);
+                Assert.NotEqual(Net.Sum(before), Net.Sum(Net.Stages(form)[0].GetOutputArrays()[2] as double[,]));
+            }
+        }
+
+        [Fact]
+        public void OutputRoutingDrawsALineFromEachUsToItsUcAndSwitchesOff()
+        {
+            using (FormMain form = Net.Build())
+            {
+                Net.AddPatterns();
+                Net.Train(form, true);
+                Stage last = Net.Stages(form)[2];
+                System.Drawing.Rectangle us = last.GetPanelRect(Layer.LayerType.Us, 3);
+                System.Drawing.Rectangle uc = last.GetPanelRect(Layer.LayerType.Uc, 1);
+                using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(1200, 800))
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+                {
+                    g.Clear(System.Drawing.Color.White);
+                    Net.Call(form, "DrawCoupledOut", g, System.Drawing.Size.Empty);
+                    System.Drawing.Color mid = bmp.GetPixel((us.Right + uc.X) / 2, (us.Y + us.Height / 2 + uc.Y + uc.Height / 2) / 2);
+                    Assert.NotEqual(System.Drawing.Color.White.ToArgb(), mid.ToArgb());
+                }
+                Net.Click(form, "mnuShowRouting_Click");
+                Assert.False(Net.Field<MenuItem>(form, "mnuShowRouting").Checked);
+            }
+        }
+
+        [Fact]
+        public void LeftClickShowsThePanelValuesAndSaveTableWritesThem()
+        {
+            Net.Reset();
+            string file = Path.GetTempFileName();
+            File.Delete(file);
+            using (FormMain form = new FormMain())
+            {
+                Net.Click(form, "btnRefresh_Click");
+                Stage stage = Net.Field<Stage>(form, "myStage1");
+                System.Drawing.Rectangle rect = stage.GetPanelRect(Layer.LayerType.Uc, 2);
+                stage.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, rect.X + 2, rect.Y + 2, 0), System.Drawing.Size.Empty);
+
+                FormInfoValues info = null;
+                foreach (Form f in Application.OpenForms)
+                    if (f is FormInfoValues && f.Text.Contains("Uc1[2]"))
+                        info = (FormInfoValues)f;
+                Assert.NotNull(info);
+                Net.Call(info, "SaveDataToFile", file);
+                info.Close();
+            }
+            string[] lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Equal("19", lines[0]);
+            Assert.Equal(20, lines.Length);
+            Assert.Equal(19, lines[10].Split(new[] { ", " }, StringSplitOptions.None).Length - 1);
+            Assert.StartsWith("{0.0, ", lines[10]);
+            Assert.EndsWith(", },", lines[19]);
         }
     }
 }
