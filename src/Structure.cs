@@ -88,6 +88,7 @@ namespace Neocognitron
 			this.dataGrid1.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			this.dataGrid1.Location = new System.Drawing.Point(8, 8);
 			this.dataGrid1.Name = "dataGrid1";
+			this.dataGrid1.PreferredColumnWidth = 90;
 			this.dataGrid1.Size = new System.Drawing.Size(400, 232);
 			this.dataGrid1.TabIndex = 0;
 			// 

@@ -136,7 +136,7 @@ namespace Neocognitron.Tests
         }
 
         [Fact]
-        public void NewPatternIsDrawnAndNamedInTheGrid()
+        public void NewPatternsTakeTheirGridFieldsOnOk()
         {
             Net.Reset();
             using (FormMain form = new FormMain())
