@@ -1268,9 +1268,20 @@ namespace Neocognitron
 
     private void mnuTrain_Click(object sender, EventArgs e)
     {
+      // Cancel after training puts the old weight table back; the planes that training added are
+      // dropped by rebuilding the network from the structure it had before.
+      Hashtable weights = Layer.WeightsStore.Weights;
+      List<LayerSruct> structure = Layer.StructStore.Data.ConvertAll(s => s.Clone());
+      List<double> input = m_LayerU0;
       using (FormTrain formu = new FormTrain(myUG0, myUG1, m_Stages))
       {
         formu.ShowDialog();
+      }
+      if (Layer.WeightsStore.Weights != weights)
+      {
+        Layer.StructStore.Data = structure;
+        GenerateNewNeocognitron(structure);
+        m_LayerU0 = input;
       }
       // Training may change stage sizes, so the scroll area is refitted before outputs are
       // recomputed.

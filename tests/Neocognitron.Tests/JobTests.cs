@@ -165,9 +165,7 @@ namespace Neocognitron.Tests
             using (FormMain form = Net.Build())
             {
                 Net.AddPatterns();
-                FormTrain dlg = Net.Train(form, true);
-
-                Assert.Matches(@"^\d\d:\d\d:\d\d\.\d\d\d$", Net.Field<TextBox>(dlg, "tbTime").Text);
+                Assert.Matches(@"^\d\d:\d\d:\d\d\.\d\d\d$", Net.Train(form, true));
                 Assert.Equal(new List<int> { 0, 0, 1, 1 }, Layer.OutCoupledStore.Data);
                 Assert.Equal(4, Net.Stages(form)[2].UsCount);
                 Assert.Equal(2, Net.Stages(form)[2].UcCount);
@@ -185,7 +183,6 @@ namespace Neocognitron.Tests
                 {
                     Assert.Equal("0", Net.Field<TextBox>(result, "tbWinner").Text);
                 }
-                dlg.Dispose();
             }
         }
 
@@ -197,24 +194,24 @@ namespace Neocognitron.Tests
         }
 
         [Fact]
-        public void TrainCancelRestoresTheWeights()
+        public void TrainCancelRestoresTheWeightsAndTheNetwork()
         {
             using (FormMain form = Net.Build())
             {
                 Net.AddPatterns();
+                Net.SetField(form, "m_LayerU0", Layer_List(Net.Shape(1, 6, 14, 14)));
                 FullWeightId[] ids;
                 Net.Stages(form)[1].GetWeightsName(0, WeightType.wB, out ids);
                 double before = Layer.WeightsStore.GetDataOfItemWeightB(ids[0]);
+                int planes = Net.Stages(form)[1].UsCount;
 
-                FormTrain dlg = new FormTrain(Net.Field<LayerUG>(form, "myUG0"), Net.Field<LayerUG>(form, "myUG1"), Net.Stages(form));
-                Net.Click(dlg, "btnTrain_Click");
-                Assert.True(Net.Field<System.Threading.Thread>(dlg, "trd").Join(60000));
-                Assert.NotEqual(before, Layer.WeightsStore.GetDataOfItemWeightB(ids[0]));
-                Net.Click(dlg, "btnCancel_Click");
+                Net.Train(form, false);
 
-                Assert.Equal(DialogResult.Cancel, dlg.DialogResult);
                 Assert.Equal(before, Layer.WeightsStore.GetDataOfItemWeightB(ids[0]));
-                dlg.Dispose();
+                Assert.Equal(planes, Net.Stages(form)[1].UsCount);
+                Assert.Equal(1, Net.Stages(form)[2].UsCount);
+                Assert.Equal(1, Layer.StructStore.Data[6].initNumber);
+                Assert.Equal(Layer_List(Net.Shape(1, 6, 14, 14)), Net.Field<List<double>>(form, "m_LayerU0"));
             }
         }
 

@@ -110,17 +110,35 @@ namespace Neocognitron.Tests
         }
 
         /// <summary>
-        /// Train > Train, the Train button, then OK once the training thread has ended.
+        /// Train > Train: the Train button, then OK or Cancel once the training thread has ended.
+        /// Gives the learning time that the dialog showed.
         /// </summary>
-        public static FormTrain Train(FormMain aForm, bool anOk)
+        public static string Train(FormMain aForm, bool anOk)
         {
-            FormTrain dlg = new FormTrain(Field<LayerUG>(aForm, "myUG0"), Field<LayerUG>(aForm, "myUG1"), Stages(aForm));
-            Click(dlg, "btnTrain_Click");
-            Assert.True(Field<Thread>(dlg, "trd").Join(60000));
-            Click(dlg, anOk ? "btnOK_Click" : "btnCancel_Click");
-            Call(aForm, "OnStageResize");
-            Call(aForm, "InputChanged");
-            return dlg;
+            string time = null;
+            EventHandler drive = delegate
+            {
+                foreach (System.Windows.Forms.Form f in new ArrayList(System.Windows.Forms.Application.OpenForms))
+                {
+                    if (f is FormTrain && f.Visible && time == null)
+                    {
+                        Click(f, "btnTrain_Click");
+                        Assert.True(Field<Thread>(f, "trd").Join(60000));
+                        time = Field<System.Windows.Forms.TextBox>(f, "tbTime").Text;
+                        Click(f, anOk ? "btnOK_Click" : "btnCancel_Click");
+                    }
+                }
+            };
+            System.Windows.Forms.Application.Idle += drive;
+            try
+            {
+                Click(aForm, "mnuTrain_Click");
+            }
+            finally
+            {
+                System.Windows.Forms.Application.Idle -= drive;
+            }
+            return time;
         }
 
         /// <summary>
