@@ -718,8 +718,9 @@ namespace Neocognitron
           dataColumn = dataTable.Columns[i];
 
           // Create a new DataGrid column style for this DataTable column.
+          // The training flag is either set or not: a null state would fail in UpdatePatternsList.
           if (i == dataTable.Columns.Count-1)
-            cs = new System.Windows.Forms.DataGridBoolColumn();
+            cs = new System.Windows.Forms.DataGridBoolColumn() { AllowNull = false };
           else
             cs = new System.Windows.Forms.DataGridTextBoxColumn();
 

@@ -147,12 +147,23 @@ namespace Neocognitron.Tests
                 DataTable table = Net.Field<DataSet>(dlg, "ds").Tables["Patterns"];
                 table.Rows[1]["Name:"] = "cross";
                 table.Rows[1]["Class Index:"] = "1";
+                // A click on the current row's flag clears it; a click elsewhere commits it.
+                dlg.Show();
+                DataGrid grid = Net.Field<DataGrid>(dlg, "dataGrid1");
+                System.Drawing.Rectangle flag = grid.GetCellBounds(1, 3);
+                System.Drawing.Rectangle name = grid.GetCellBounds(0, 1);
+                foreach (System.Drawing.Rectangle cell in new[] { flag, flag, name })
+                {
+                    Net.Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0));
+                    Net.Call(grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0));
+                }
                 Net.Click(dlg, "btnOk_Click");
 
                 Assert.Equal(2, Layer.PatternStore.Data.Count);
                 Assert.Equal("cross", Layer.PatternStore.Data[1].Name);
                 Assert.Equal(1, Layer.PatternStore.Data[1].ClassIndex);
                 Assert.True(Layer.PatternStore.Data[0].TrainingSet);
+                Assert.False(Layer.PatternStore.Data[1].TrainingSet);
                 Assert.Equal(29, Layer.PatternStore.Data[0].Data.GetLength(0));
                 Net.Call(form, "RefreshChooseInputComboBox");
                 Assert.Equal("cross", Net.Field<ToolStripComboBox>(form, "toolStripComboBox1").Items[1]);
