@@ -22,7 +22,7 @@ namespace Neocognitron
 			InitializeComponent();
 
 			m_side = aSide;
-			m_cellSize = Math.Max(3, 360 / aSide);
+			m_cellSize = Math.Max(3, 360 / Math.Max(1, aSide));
 			m_gridRect = new Rectangle(8, 8, m_side * m_cellSize, m_side * m_cellSize);
 			m_data = new List<double>(new double[aSide * aSide]);
 			ClientSize = new Size(Math.Max(m_gridRect.Right, 160) + 8, m_gridRect.Bottom + 40);
@@ -84,6 +84,9 @@ namespace Neocognitron
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
+			// A cleared pattern list leaves nothing to draw.
+			if (m_side == 0)
+				return;
 			TableSmall table = new TableSmall(m_side, m_side, m_data, true, true);
 			table.DrawTable(e.Graphics, new Size(0, 0), Layer.CustomColors.green, m_gridRect.X, m_gridRect.Y, m_cellSize);
 		}
