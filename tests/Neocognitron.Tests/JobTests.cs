@@ -82,19 +82,12 @@ namespace Neocognitron.Tests
 
                 List<double> edited = dlg.GetGridData();
                 Assert.Equal(1, edited[2 * 5 + 3]);
-                Assert.Equal(1, Net.Sum(Layer_ToArray(edited)));
+                Assert.Equal(1, System.Linq.Enumerable.Sum(edited));
                 Assert.Equal(0, given[2 * 5 + 3]);
 
                 Net.Call(dlg, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 8 + 3 * cell + 1, 8 + 2 * cell + 1, 0));
                 Assert.Equal(0, dlg.GetGridData()[2 * 5 + 3]);
             }
-        }
-
-        static double[,] Layer_ToArray(List<double> aList)
-        {
-            double[,] res;
-            Layer.New2DArrayFromList(out res, aList);
-            return res;
         }
 
         [Fact]
