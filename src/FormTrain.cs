@@ -273,7 +273,7 @@ namespace Neocognitron
             btnOK.Enabled = false;
             // The first click starts a background thread and the timer. Later clicks toggle
             // suspend and resume based on the button text. After training has finished they start
-            // a new run, without restarting the timer.
+            // a new run with a restarted timer.
             if (trd == null)	// New training task
             {
                 trd = new Thread( new ThreadStart( ThreadTask ) );
@@ -302,6 +302,7 @@ namespace Neocognitron
                         trd.IsBackground = true;
                         trd.Start( );
                         btnTrain.Text = "Pause";
+                        m_learnTimer.StartTimer();
                     }
         }
 
@@ -328,9 +329,13 @@ namespace Neocognitron
         void InitLearn()
         {
             // Each entry is copied, since training updates and clears the stored entries in place.
-            m_weightsTemp = new Hashtable();
-            foreach( DictionaryEntry entry in Layer.WeightsStore.Weights )
-                m_weightsTemp.Add( entry.Key, ( ( WeightData )entry.Value ).Clone() );
+            // The copy is taken on the first run only, so Cancel restores the table the dialog found.
+            if( m_weightsTemp == null )
+            {
+                m_weightsTemp = new Hashtable();
+                foreach( DictionaryEntry entry in Layer.WeightsStore.Weights )
+                    m_weightsTemp.Add( entry.Key, ( ( WeightData )entry.Value ).Clone() );
+            }
             m_OutputCoupledStore = new List< int >();
 
             CreatePatternsList();

@@ -209,7 +209,7 @@ namespace Neocognitron.Tests
                 double before = Layer.WeightsStore.GetDataOfItemWeightB(ids[0]);
                 int planes = Net.Stages(form)[1].UsCount;
 
-                Net.Train(form, false);
+                Net.Train(form, false, 2);
 
                 Assert.Equal(before, Layer.WeightsStore.GetDataOfItemWeightB(ids[0]));
                 Assert.Equal(planes, Net.Stages(form)[1].UsCount);

@@ -52,6 +52,47 @@ namespace Neocognitron.Tests
         }
 
         /// <summary>
+        /// Opens a dialog by aHandler of aForm and runs anAction on it once it shows.
+        /// </summary>
+        public static void WithDialog<T>(object aForm, string aHandler, Action<T> anAction) where T : System.Windows.Forms.Form
+        {
+            bool done = false;
+            EventHandler drive = delegate
+            {
+                foreach (System.Windows.Forms.Form f in new ArrayList(System.Windows.Forms.Application.OpenForms))
+                {
+                    if (f is T && f.Visible && !done)
+                    {
+                        done = true;
+                        anAction((T)f);
+                    }
+                }
+            };
+            System.Windows.Forms.Application.Idle += drive;
+            try
+            {
+                Click(aForm, aHandler);
+            }
+            finally
+            {
+                System.Windows.Forms.Application.Idle -= drive;
+            }
+        }
+
+        /// <summary>
+        /// Train > Structure: sets each given row, column and value of the table, then OK.
+        /// </summary>
+        public static void SetStructure(FormMain aForm, params object[] aRowColumnValues)
+        {
+            WithDialog<Structure>(aForm, "mnuStructure_Click", delegate(Structure dlg)
+            {
+                for (int i = 0; i < aRowColumnValues.Length; i += 3)
+                    Field<System.Data.DataSet>(dlg, "ds").Tables[0].Rows[(int)aRowColumnValues[i]][(string)aRowColumnValues[i + 1]] = aRowColumnValues[i + 2];
+                Click(dlg, "btnOk_Click");
+            });
+        }
+
+        /// <summary>
         /// The main form with a network built by Train > Structure, whose last stage starts
         /// with one Us and one Uc plane.
         /// </summary>
@@ -59,13 +100,7 @@ namespace Neocognitron.Tests
         {
             Reset();
             FormMain form = new FormMain();
-            using (Structure dlg = new Structure())
-            {
-                Field<System.Data.DataSet>(dlg, "ds").Tables[0].Rows[6]["Planes:"] = 1;
-                Field<System.Data.DataSet>(dlg, "ds").Tables[0].Rows[7]["Planes:"] = 1;
-                Click(dlg, "btnOk_Click");
-                Call(form, "GenerateNewNeocognitron", dlg.Data);
-            }
+            SetStructure(form, 6, "Planes:", 1, 7, "Planes:", 1);
             return form;
         }
 
@@ -110,34 +145,22 @@ namespace Neocognitron.Tests
         }
 
         /// <summary>
-        /// Train > Train: the Train button, then OK or Cancel once the training thread has ended.
-        /// Gives the learning time that the dialog showed.
+        /// Train > Train: the Train button aRuns times, each after the training thread has ended,
+        /// then OK or Cancel. Gives the learning time that the dialog showed last.
         /// </summary>
-        public static string Train(FormMain aForm, bool anOk)
+        public static string Train(FormMain aForm, bool anOk, int aRuns = 1)
         {
             string time = null;
-            EventHandler drive = delegate
+            WithDialog<FormTrain>(aForm, "mnuTrain_Click", delegate(FormTrain f)
             {
-                foreach (System.Windows.Forms.Form f in new ArrayList(System.Windows.Forms.Application.OpenForms))
+                for (int i = 0; i < aRuns; i++)
                 {
-                    if (f is FormTrain && f.Visible && time == null)
-                    {
-                        Click(f, "btnTrain_Click");
-                        Assert.True(Field<Thread>(f, "trd").Join(60000));
-                        time = Field<System.Windows.Forms.TextBox>(f, "tbTime").Text;
-                        Click(f, anOk ? "btnOK_Click" : "btnCancel_Click");
-                    }
+                    Click(f, "btnTrain_Click");
+                    Assert.True(Field<Thread>(f, "trd").Join(60000));
                 }
-            };
-            System.Windows.Forms.Application.Idle += drive;
-            try
-            {
-                Click(aForm, "mnuTrain_Click");
-            }
-            finally
-            {
-                System.Windows.Forms.Application.Idle -= drive;
-            }
+                time = Field<System.Windows.Forms.TextBox>(f, "tbTime").Text;
+                Click(f, anOk ? "btnOK_Click" : "btnCancel_Click");
+            });
             return time;
         }
 
