@@ -1262,6 +1262,8 @@ namespace Neocognitron
       Structure formu = new Structure();
       if (formu.ShowDialog() == DialogResult.OK)
       {
+        // Every layer of the new network puts in weights of the size the structure sets.
+        Layer.WeightsStore.Clear();
         GenerateNewNeocognitron(formu.Data);
       }
     }

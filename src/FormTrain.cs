@@ -658,9 +658,10 @@ namespace Neocognitron
         }
         double[ ,] GetSeedCell( double[ ,] aSource, int offsetX, int offsetY, int aDestSize )
         {
+            // Cells beyond the pattern count as zero, as they do for a UG kernel reaching past U0.
             double[ ,] newArr = new double[ aDestSize, aDestSize ];
-            for( int i = 0; i < aDestSize; ++i )
-                for( int j = 0; j < aDestSize; ++j )
+            for( int i = 0; i < aDestSize && i + offsetX < aSource.GetLength( 0 ); ++i )
+                for( int j = 0; j < aDestSize && j + offsetY < aSource.GetLength( 1 ); ++j )
                     newArr[ i, j ] = aSource[ i + offsetX, j + offsetY ];
             return newArr;
         }

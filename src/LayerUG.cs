@@ -17,6 +17,9 @@ namespace Neocognitron
 			: base(aPoint, aSize, anIndexLayer, anIndexPanel, LayerType.UG)
 		{
 			WeightSize = aWeightSize;
+			// A side set by the structure puts the kernel in at once, as the other planes do.
+			if (aWeightSize > 0)
+				AddKernel(aWeightSize);
 		}
 
 		/// <summary>
@@ -39,19 +42,21 @@ namespace Neocognitron
 			{
 				double[,] res = WeightsStore.GetDataOfItem(LayersFullWeightId);
 				if (res == null)
-				{
-					int side = WeightSize;
-					if (side == 0)
-						side = ((double[,])m_InputData[0]).GetLength(0) - LayerSize + 1;
-					res = new double[side, side];
-					for (int i = 0; i < side; i++)
-						for (int j = 0; j < side; j++)
-							res[i, j] = -1.0 / (side * side - 1);
-					res[side / 2, side / 2] = 1;
-					WeightsStore.AddItem(LayersFullWeightId, res);
-				}
+					res = AddKernel(WeightSize > 0 ? WeightSize
+						: ((double[,])m_InputData[0]).GetLength(0) - LayerSize + 1);
 				return res;
 			}
+		}
+
+		private double[,] AddKernel(int aSide)
+		{
+			double[,] res = new double[aSide, aSide];
+			for (int i = 0; i < aSide; i++)
+				for (int j = 0; j < aSide; j++)
+					res[i, j] = -1.0 / (aSide * aSide - 1);
+			res[aSide / 2, aSide / 2] = 1;
+			WeightsStore.AddItem(LayersFullWeightId, res);
+			return res;
 		}
 
 		public override void ClearOValue() { SetOutput((i, j) => 0); }

@@ -50,17 +50,20 @@ namespace Neocognitron.Tests
                 }
                 Assert.Equal(10, Layer.StructStore.Data[2].initNumber);
 
-                using (Structure dlg = new Structure())
-                {
-                    Net.Field<DataSet>(dlg, "ds").Tables[0].Rows[2]["Planes:"] = 4;
-                    Net.Click(dlg, "btnOk_Click");
-                    Assert.Equal(DialogResult.OK, dlg.DialogResult);
-                    Net.Call(form, "GenerateNewNeocognitron", dlg.Data);
-                }
+                Net.SetStructure(form, 2, "Planes:", 4, 3, "Planes:", 4, 1, "Receptive field:", 7, 3, "Receptive field:", 5,
+                    6, "Planes:", 1, 7, "Planes:", 1);
                 Assert.Equal(4, Layer.StructStore.Data[2].initNumber);
                 List<Stage> stages = Net.Stages(form);
                 Assert.Equal(3, stages.Count);
                 Assert.Equal(4, stages[0].UsCount);
+                LayerUG ug0 = Net.Field<LayerUG>(form, "myUG0");
+                Assert.Equal(7, Layer.WeightsStore.GetDataOfItem(ug0.LayersFullWeightId).GetLength(0));
+                Assert.Equal(5, stages[0].GetDWeights().GetLength(0));
+
+                // The 7 x 7 kernel reaches past U0; training still takes its seed cells there.
+                Net.AddPatterns();
+                Net.Train(form, true);
+                Assert.Equal(4, stages[2].UsCount);
 
                 stages[1].AddUsAndUc();
                 Structure.ActualizeStruct(stages);
