@@ -60,6 +60,7 @@ namespace Neocognitron
             {
                 reader = File.Open(aFileName, FileMode.Open, FileAccess.Read);
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new FormPatternDlg.PatternBinder(); // only the types a project holds
                 m_settings = (HeaderStore)bf.Deserialize(reader); // Deserialize an HeaderStore
             }
             catch (SerializationException) // if the file does not contain (or contain wrong format) of 

@@ -60,8 +60,8 @@ namespace Neocognitron
 
 			m_AWeights = aListOfData;
 			m_AWeightsNames = aListOfNames;
-			// If the first entry is not a 2D double array the form returns early with no table, so
-			// painting later would fail on a null table.
+			// If the first entry is not a 2D double array the form returns early with no table, and
+			// painting leaves it empty.
 			if( m_AWeights[ 0 ] is double[ , ] == false )
 				return;
 
@@ -280,7 +280,8 @@ namespace Neocognitron
 			// Setting the style here only takes effect for later paints.
 			SetStyle( ControlStyles.AllPaintingInWmPaint, true);
 			e.Graphics.FillRectangle( Brushes.Black, ClientRectangle );
-			m_Table.DrawTable( e.Graphics, m_bckgrndColor, 0, 0, ClientSize.Width, ClientSize.Height );
+			if( m_Table != null )
+				m_Table.DrawTable( e.Graphics, m_bckgrndColor, 0, 0, ClientSize.Width, ClientSize.Height );
 		}
 		protected override void OnResize(EventArgs e)
 		{

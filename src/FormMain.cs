@@ -708,7 +708,8 @@ namespace Neocognitron
     protected override void OnPaint(PaintEventArgs e)
     {
       #region наборочка_меня_целеустремленного_%)
-      // Only the first three stages have selectivity boxes; a null stage shows 0.
+      // Only the first three stages have selectivity boxes; a null stage shows 0. A box that the
+      // user has edited keeps its text until Refresh.
       if (m_Stages != null)
       {
         double sel;
@@ -723,13 +724,16 @@ namespace Neocognitron
           switch (i)
           {
             case 0:
-              tbSel1.Text = sel.ToString();
+              if (!tbSel1.Modified)
+                tbSel1.Text = sel.ToString();
               break;
             case 1:
-              tbSel2.Text = sel.ToString();
+              if (!tbSel2.Modified)
+                tbSel2.Text = sel.ToString();
               break;
             case 2:
-              tbSel3.Text = sel.ToString();
+              if (!tbSel3.Modified)
+                tbSel3.Text = sel.ToString();
               break;
           }
         }
@@ -877,8 +881,7 @@ namespace Neocognitron
 
       string s = "U0";
       SizeF size = gr.MeasureString(s, Font);
-      Brush brush = new SolidBrush(Color.Black);
-      gr.DrawString(s, Font, brush, new PointF(1, 100 - size.Height) + scrollOffset);
+      gr.DrawString(s, Font, Brushes.Black, new PointF(1, 100 - size.Height) + scrollOffset);
 
     }
 
@@ -1259,12 +1262,14 @@ namespace Neocognitron
 
     private void mnuStructure_Click(object sender, EventArgs e)
     {
-      Structure formu = new Structure();
-      if (formu.ShowDialog() == DialogResult.OK)
+      using (Structure formu = new Structure())
       {
-        // Every layer of the new network puts in weights of the size the structure sets.
-        Layer.WeightsStore.Clear();
-        GenerateNewNeocognitron(formu.Data);
+        if (formu.ShowDialog() == DialogResult.OK)
+        {
+          // Every layer of the new network puts in weights of the size the structure sets.
+          Layer.WeightsStore.Clear();
+          GenerateNewNeocognitron(formu.Data);
+        }
       }
     }
 
@@ -1397,7 +1402,7 @@ namespace Neocognitron
     {
       if (m_Stages != null)
       {
-        double sel;
+        double sel, typed;
         for (int i = 0; i < 3 && i < m_Stages.Count; i++)
         {
           sel = 0.0;
@@ -1405,21 +1410,26 @@ namespace Neocognitron
           if (stage != null)
           {
             sel = stage.Selectivity;
+            // A box that holds no number keeps the stage's selectivity.
             switch (i)
             {
               case 0:
-                sel = Convert.ToDouble(tbSel1.Text);
+                if (double.TryParse(tbSel1.Text, out typed))
+                  sel = typed;
                 break;
               case 1:
-                sel = Convert.ToDouble(tbSel2.Text);
+                if (double.TryParse(tbSel2.Text, out typed))
+                  sel = typed;
                 break;
               case 2:
-                sel = Convert.ToDouble(tbSel3.Text);
+                if (double.TryParse(tbSel3.Text, out typed))
+                  sel = typed;
                 break;
             }
             stage.Selectivity = sel;
           }
         }
+        tbSel1.Modified = tbSel2.Modified = tbSel3.Modified = false;
       }
 
       // Layout is refitted and the whole network recomputed so the new selectivity shows at once.

@@ -45,14 +45,20 @@ namespace Neocognitron
 
         void btnGenerate_Click(object sender, EventArgs e)
         {
-        	m_DataTable = new double[m_LayerSize, m_LayerSize];
+        	// No data: GeneratePanel fills the panel of the new size with zeros.
+        	m_DataTable = null;
             GeneratePanel();
         }
         
         private void GeneratePanel()
         {
         	m_LayerSizeOld = m_LayerSize;
-        	m_LayerSize = Convert.ToInt32(txtLayerSize.Text);
+        	if (!int.TryParse(txtLayerSize.Text, out m_LayerSize))
+        	{
+        		MessageBox.Show("The size of a Layer must be a whole number", "Warrning");
+        		txtLayerSize.Text = Convert.ToString(m_LayerSizeOld);
+        		m_LayerSize = m_LayerSizeOld;
+        	}
         	
         	if (m_LayerSize > KMaxLayerSize)
             {
@@ -72,6 +78,7 @@ namespace Neocognitron
         			{
         				TextBox txt = m_textboxes[i * m_LayerSizeOld + j];
         				Controls.Remove(txt);
+        				txt.Dispose();
         			}
         		}
         		m_textboxes.Clear();
@@ -158,19 +165,19 @@ namespace Neocognitron
         #region On Paint Area
 
         
-        private void DrawLabels()
+        private void DrawLabels(Graphics gr)
         {
         	// Маркируем колонки
         	for (int i = 0; i < m_LayerSize; ++i)
         	{
         		string num = i.ToString();
-				this.CreateGraphics().DrawString(num, this.Font, new SolidBrush(Color.Black), new PointF(23 + i * 40, 35));
+				gr.DrawString(num, this.Font, Brushes.Black, new PointF(23 + i * 40, 35));
 			}
         	// Маркируем строки
         	for (int i = 0; i < m_LayerSize; ++i)
         	{
         		string num = i.ToString();
-				this.CreateGraphics().DrawString(num, this.Font, new SolidBrush(Color.Black), new PointF(1, 53 + i * 20));
+				gr.DrawString(num, this.Font, Brushes.Black, new PointF(1, 53 + i * 20));
 			}
     	}
 		#endregion
@@ -179,7 +186,7 @@ namespace Neocognitron
 		protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            DrawLabels();
+            DrawLabels(e.Graphics);
 		}
 
 		void btnOpen_Click(object sender, EventArgs e)
@@ -223,7 +230,8 @@ namespace Neocognitron
 				return;
 			}
 			
-			if (File.Exists(aFileName))
+			// The save dialog has already asked whether an existing file may be replaced.
+			if (File.Exists(aFileName) && !saveFileDialog1.OverwritePrompt)
 			{
 				MessageBox.Show("File exists! Please, enter another name of data file.", "Error");
 				return;
@@ -249,31 +257,37 @@ namespace Neocognitron
 		private void OpenDataFile(string aFileName)
 		{
 			StreamReader reader = new StreamReader(aFileName);
-			string line;
-			int strConunt = 0;
-			int lineIndex = 0;
-			while((line = reader.ReadLine()) != null)
+			try
 			{
-				if (strConunt == 0)
+				string line;
+				int strConunt = 0;
+				int lineIndex = 0;
+				while((line = reader.ReadLine()) != null)
 				{
-					strConunt = Convert.ToInt32(line); // Set size of Layer
-					if (strConunt != m_LayerSize)
+					if (strConunt == 0)
 					{
-						reader.Close();
-						string msg = "Don't equal the current size and the size of input array! File contains array with size: " + strConunt.ToString() + "x" + strConunt.ToString();
-                        MessageBox.Show(msg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
-                        return;
+						strConunt = Convert.ToInt32(line); // Set size of Layer
+						if (strConunt != m_LayerSize)
+						{
+							reader.Close();
+							string msg = "Don't equal the current size and the size of input array! File contains array with size: " + strConunt.ToString() + "x" + strConunt.ToString();
+	                        MessageBox.Show(msg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+	                        return;
+						}
+						txtLayerSize.Text = line;
+						btnGenerate_Click(this, new EventArgs()); // create an empty new layer
 					}
-					txtLayerSize.Text = line;
-					btnGenerate_Click(this, new EventArgs()); // create an empty new layer
-				}
-				else
-				{
-					SetLine(lineIndex, line);
-					++lineIndex;
+					else
+					{
+						SetLine(lineIndex, line);
+						++lineIndex;
+					}
 				}
 			}
-			reader.Close();
+			finally
+			{
+				reader.Close();
+			}
 		}
 		
 		private void SetLine(int aLineIndex, string aLine)

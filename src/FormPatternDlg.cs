@@ -319,12 +319,15 @@ namespace Neocognitron
     {
       System.Data.DataSet dt = (System.Data.DataSet) dataGrid.DataSource;
       System.Data.DataTable unit = dt.Tables["Patterns"];
+      // The unique ID is checked once all rows have their new IDs.
+      unit.BeginLoadData();
       for(int i=0;i<unit.Rows.Count;++i)
       {
         System.Data.DataRow row = unit.Rows[i];
         if (row["ID:"] != null)
           row["ID:"] = i;
       }
+      unit.EndLoadData();
     }
     #endregion
 
@@ -381,11 +384,14 @@ namespace Neocognitron
       System.Data.DataTable table = new System.Data.DataTable("Patterns");
       table.Columns.Add(new System.Data.DataColumn("ID:", typeof(int)));
       table.Columns.Add(new System.Data.DataColumn("Name:", typeof(string)));
-      table.Columns.Add(new System.Data.DataColumn("Class Index:", typeof(string)));
+      table.Columns.Add(new System.Data.DataColumn("Class Index:", typeof(int)));
       table.Columns.Add(new System.Data.DataColumn("Training set:", typeof(bool)));
 
       // The ID column increments automatically when a row is given no ID.
       table.Columns[0].AutoIncrement = true;
+      // A row added in the grid itself starts as New starts a pattern.
+      table.Columns[2].DefaultValue = 0;
+      table.Columns[3].DefaultValue = true;
 
       InitPrimaryKey(table);
 
@@ -448,9 +454,9 @@ namespace Neocognitron
     }
 
     /// <summary>
-    /// Restricts the types that may be read from a pattern file.
+    /// Restricts the types that may be read from a pattern file or a project file.
     /// </summary>
-    private sealed class PatternBinder : System.Runtime.Serialization.SerializationBinder
+    internal sealed class PatternBinder : System.Runtime.Serialization.SerializationBinder
     {
       public override Type BindToType(string assemblyName, string typeName)
       {
@@ -470,7 +476,7 @@ namespace Neocognitron
           return IsAllowed(type.GetElementType());
         if (type.Assembly == typeof(Pattern).Assembly)
           return true;
-        if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime))
+        if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(System.Collections.Hashtable))
           return true;
         // A generic list is allowed only for List<T> with an allowed T.
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
@@ -544,10 +550,10 @@ namespace Neocognitron
       // each cell is 6 pixels.
       aCellSize = (p11.X-10)/size;
 
-      table.DrawTable(this.CreateGraphics(),sep,color, 0, gbTrainingPatterns.Location.Y, aCellSize);
+      table.DrawTable(gr,sep,color, 0, gbTrainingPatterns.Location.Y, aCellSize);
 
       // Mouse clicks in this square open the pattern editor.
-      m_patternRegion = new Rectangle(0,dataGrid1.Location.Y,aCellSize*size,aCellSize*size);
+      m_patternRegion = new Rectangle(0,gbTrainingPatterns.Location.Y,aCellSize*size,aCellSize*size);
     }
 
     private void PatternDlg_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -604,7 +610,7 @@ namespace Neocognitron
       int rows = ds.Tables["Patterns"].Rows.Count;
 
       // An empty table gives an empty list, so the shared list is cleared too.
-      if (rows == 0)
+      if (rows == 0 || m_data == null)
       {
         m_data = new System.Collections.Generic.List<Pattern>();
       }
@@ -616,7 +622,13 @@ namespace Neocognitron
         name = Convert.ToString(row["Name:"]);
         classIndex = Convert.ToInt32(row["Class Index:"]);
         trainingSet = Convert.ToBoolean(row["Training set:"]);
-        // Rows and m_data are matched by position; a row with no pattern at its index throws.
+        // Rows and m_data are matched by position; a row added in the grid itself gets a new
+        // empty pattern.
+        if (i >= m_data.Count)
+        {
+          m_data.Add(new Pattern(name, id, classIndex, trainingSet));
+          m_data[i].Data = GenerateEmptyU0();
+        }
         Pattern p = m_data[i];
         if (p != null)
         {
@@ -787,8 +799,10 @@ namespace Neocognitron
       result = MessageBox.Show(message,"Warning",buttons,MessageBoxIcon.Question,MessageBoxDefaultButton.Button3);
       if (result == DialogResult.Yes)
       {
-        // This empties the shared list in place, which is also m_data when the dialog shows it.
-        Layer.PatternStore.Data.Clear();
+        // This empties the dialog's list in place, which is also the shared list when the dialog
+        // shows it.
+        if (m_data != null)
+          m_data.Clear();
         ds.Tables["Patterns"].Clear();
         if (m_CurrentPattern != null)
         {

@@ -257,6 +257,9 @@ namespace Neocognitron
 		{
 			if(trd != null && trd.IsAlive)
 			{
+				// A paused thread is resumed first: a suspended thread cannot be aborted.
+				if( btnTrain.Text == "Continue" )
+					trd.Resume();
 				trd.Abort();
 			}
 
@@ -307,23 +310,30 @@ namespace Neocognitron
         }
 
         /// <summary>
-        /// Runs on the worker thread and writes to the controls directly.
+        /// Runs on the worker thread and hands every change of the controls to the UI thread.
         /// </summary>
         void ThreadTask()
         {
-            progressBar1.Minimum = 0;	// for report
-            progressBar1.Value = 1;
-            progressBar1.Step = 1;
+            BeginInvoke( ( MethodInvoker )delegate
+            {
+                progressBar1.Minimum = 0;	// for report
+                progressBar1.Value = 1;
+                progressBar1.Step = 1;
 
-            btnTrain.Text = "Pause";
+                btnTrain.Text = "Pause";
+            } );
             InitLearn();
             LearnStages();
             FinishLearning();
-            tbTime.Text = m_learnTimer.StopTimer();
-            btnTrain.Text = "Train";
-            btnOK.Enabled = true;
+            string time = m_learnTimer.StopTimer();
+            BeginInvoke( ( MethodInvoker )delegate
+            {
+                tbTime.Text = time;
+                btnTrain.Text = "Train";
+                btnOK.Enabled = true;
 
-            progressBar1.Value = 0;
+                progressBar1.Value = 0;
+            } );
         }
 
         void InitLearn()
@@ -341,7 +351,8 @@ namespace Neocognitron
             CreatePatternsList();
             // There is one progress step per pattern for each stage, although learning starts at
             // stage 1, so the bar cannot reach its maximum.
-            progressBar1.Maximum = m_patternsList.Count * myStages.Count;
+            int maximum = m_patternsList.Count * myStages.Count;
+            BeginInvoke( ( MethodInvoker )delegate { progressBar1.Maximum = maximum; } );
 
             ClearABWeights();
         }
@@ -409,7 +420,7 @@ namespace Neocognitron
             for( int i = 0, count = m_patternsList.Count; i < count; ++i )
             {
                 LearnPattern( i );
-                progressBar1.PerformStep();
+                BeginInvoke( new MethodInvoker( progressBar1.PerformStep ) );
             }
         }
 

@@ -63,8 +63,9 @@ namespace Neocognitron
 			m_IndexLayer = anIndexLayer;
 			m_IndexPanel = anIndexPanel;
 			
-			// The font is static, so every new layer replaces the one shared by all layers.
-			m_font = new Font("Microsoft Sans Serif", 7);
+			// The font is static: the first layer makes the one shared by all layers.
+			if (m_font == null)
+				m_font = new Font("Microsoft Sans Serif", 7);
 			m_layerType = aLayerType;
 			// Label such as "Us2[3]": layer type, stage index, then panel index in brackets.
 			m_text = m_layerType.ToString() + m_IndexLayer + "[" + m_IndexPanel + "]";
@@ -175,7 +176,7 @@ namespace Neocognitron
 			SizeF size = gr.MeasureString(m_text, m_font);
 			gr.DrawString(m_text, 
 						  m_font, 
-				new SolidBrush(Color.Black), 
+				Brushes.Black, 
 			    new PointF(m_rect.X, m_rect.Y-size.Height) + scrollOffset);
 		}
 		

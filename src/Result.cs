@@ -436,8 +436,8 @@ namespace Neocognitron
 			// The cell size is chosen so the grid fits between the label and the bottom of the
 			// data grid, with a 20 px margin.
 			int pixSize = 
-                (dataGrid1.Bottom - labelWPattern.Location.Y - 20) / layerSize;
-			tbl.DrawTable(this.CreateGraphics(), 
+                (groupBox2.Top + dataGrid1.Bottom - labelWPattern.Location.Y - 20) / layerSize;
+			tbl.DrawTable(gr, 
 				scrollOffset, 
 				color,
 				labelWPattern.Location.X, 

@@ -9,7 +9,7 @@ namespace Neocognitron
     [Serializable()]
     public class StoreOutputCoupled
     {
-        static List<int> m_data;
+        List<int> m_data;
 
         public List<int> Data
         {

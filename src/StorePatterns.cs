@@ -6,7 +6,7 @@ namespace Neocognitron
     [Serializable()]
     public class StorePatterns
     {
-        static List<Pattern> m_data;
+        List<Pattern> m_data;
 
         public List<Pattern> Data
         {

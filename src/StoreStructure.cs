@@ -9,11 +9,7 @@ namespace Neocognitron
 	[Serializable]
 	public class StoreStructure
 	{
-		/// <summary>
-		/// Static, so every StoreStructure instance shares one list, and the Data setter replaces
-		/// it for all of them.
-		/// </summary>
-		private static List<LayerSruct>	m_data;
+		private List<LayerSruct>	m_data;
 		public List<LayerSruct> Data
 		{
 			get
@@ -28,7 +24,7 @@ namespace Neocognitron
 
 		public List<LayerSruct> Clone()
 		{
-			// A new list holding the same elements, so adding or removing items leaves the shared
+			// A new list holding the same elements, so adding or removing items leaves the store's
 			// list unchanged.
 			List<LayerSruct> res = 
                 new List<LayerSruct>(m_data.Count);
@@ -41,8 +37,6 @@ namespace Neocognitron
 
 		public StoreStructure()
 		{
-			// Defaults are filled in only the first time; later instances keep whatever the shared
-			// list already holds.
 			if (m_data == null)
 			{
 				m_data = new List<LayerSruct>();

@@ -46,7 +46,8 @@ namespace Neocognitron
             m_columns = m;
             m_rows = n;
             m_data = data;
-            m_font = new Font("Arial", 8);
+            if (m_font == null)
+                m_font = new Font("Arial", 8);
         }
 
         public void DrawTable(Graphics gr, Layer.CustomColors aColor, int x, int y, int width, int height)
@@ -142,9 +143,11 @@ namespace Neocognitron
                   break; 
             } 
             
-            SolidBrush backgroundBrush = new SolidBrush(Color.FromArgb(red, green, blue));
-            RectangleF rect = new RectangleF(x, y, width, height);
-            gr.FillRectangle(backgroundBrush, rect);
+            using (SolidBrush backgroundBrush = new SolidBrush(Color.FromArgb(red, green, blue)))
+            {
+                RectangleF rect = new RectangleF(x, y, width, height);
+                gr.FillRectangle(backgroundBrush, rect);
+            }
 		}
 
         void DrawBorder(Graphics gr, int x, int y, int width, int height)

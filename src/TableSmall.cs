@@ -113,12 +113,14 @@ namespace Neocognitron
 					b = i;
 					break;
 			}
-			SolidBrush brsh = new SolidBrush(Color.FromArgb(r, g, b));
-			RectangleF rect = new RectangleF(x + scrollOffset.Width, 
-				                             y + scrollOffset.Height, 
-				                             width, 
-				                             height);
-			gr.FillRectangle(brsh, rect);
+			using(SolidBrush brsh = new SolidBrush(Color.FromArgb(r, g, b)))
+			{
+				RectangleF rect = new RectangleF(x + scrollOffset.Width, 
+					                             y + scrollOffset.Height, 
+					                             width, 
+					                             height);
+				gr.FillRectangle(brsh, rect);
+			}
 		}
 		
 		

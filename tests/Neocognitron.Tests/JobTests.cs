@@ -53,6 +53,7 @@ namespace Neocognitron.Tests
                 Net.SetStructure(form, 2, "Planes:", 4, 3, "Planes:", 4, 1, "Receptive field:", 7, 3, "Receptive field:", 5,
                     6, "Planes:", 1, 7, "Planes:", 1);
                 Assert.Equal(4, Layer.StructStore.Data[2].initNumber);
+                Assert.Equal(10, new StoreStructure().Data[2].initNumber);
                 List<Stage> stages = Net.Stages(form);
                 Assert.Equal(3, stages.Count);
                 Assert.Equal(4, stages[0].UsCount);
@@ -98,6 +99,7 @@ namespace Neocognitron.Tests
         {
             Net.Reset();
             Net.AddPatterns();
+            Assert.Empty(new StorePatterns().Data);
             string file = Path.GetTempFileName();
             try
             {
@@ -167,6 +169,37 @@ namespace Neocognitron.Tests
         }
 
         [Fact]
+        public void PatternRowsAndPatternsStayTogether()
+        {
+            Net.Reset();
+            using (FormPatternDlg dlg = new FormPatternDlg())
+            {
+                // Clear list empties the patterns that New made.
+                Net.Click(dlg, "btnNew_Click");
+                Assert.Equal(1, Net.Answer("Warning", DialogResult.Yes, () => Net.Click(dlg, "btnClearList_Click")));
+                Net.Click(dlg, "btnNew_Click");
+                Assert.Single(dlg.Data);
+                // A row added in the grid itself, and a class index that is no number.
+                DataTable table = Net.Field<DataSet>(dlg, "ds").Tables["Patterns"];
+                table.Rows.Add(table.NewRow());
+                Assert.Throws<ArgumentException>(() => table.Rows[0]["Class Index:"] = "a");
+                Net.Click(dlg, "btnOk_Click");
+            }
+            Assert.Equal(2, Layer.PatternStore.Data.Count);
+            Assert.Equal(0, Layer.PatternStore.Data[1].ClassIndex);
+            Assert.Equal(new double[29, 29], Layer.PatternStore.Data[1].Data);
+
+            // Patterns whose IDs are not in row order are numbered anew.
+            Layer.PatternStore.Data.Reverse();
+            using (FormPatternDlg dlg = new FormPatternDlg())
+            {
+                Net.Click(dlg, "btnNew_Click");
+                Net.Click(dlg, "btnOk_Click");
+            }
+            Assert.Equal(new[] { 0, 1, 2 }, Layer.PatternStore.Data.ConvertAll(p => p.ID));
+        }
+
+        [Fact]
         public void TrainingOnTwoClassesRecognisesEach()
         {
             using (FormMain form = Net.Build())
@@ -229,7 +262,12 @@ namespace Neocognitron.Tests
             Net.AddPatterns();
             ArrayList outputs = new ArrayList { new double[,] { { 0.1 } }, new double[,] { { 0.3 } } };
             using (Result result = new Result(outputs))
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(result.ClientSize.Width, result.ClientSize.Height))
             {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+                    Net.Call(result, "OnPaint", new PaintEventArgs(g, result.ClientRectangle));
+                Label label = Net.Field<Label>(result, "labelWPattern");
+                Assert.NotEqual(0, bmp.GetPixel(label.Left + 1, label.Bottom + 6).A);
                 Assert.Equal("1", Net.Field<TextBox>(result, "tbWinner").Text);
                 Assert.Same(Layer.PatternStore.Data[2].Data, Net.Field<double[,]>(result, "m_winnerData"));
                 Net.Click(result, "btnNext_Click");
@@ -276,6 +314,12 @@ namespace Neocognitron.Tests
                     Net.ChooseInput(form, 2);
                     Assert.Equal(trained, Values(Net.Outputs(form)));
                     Assert.True(trained[1] > trained[0]);
+
+                    // A file that holds other types is refused and the open project stays.
+                    Hashtable foreign = new Hashtable { { "x", new Version(1, 0) } };
+                    new DataStore(Layer.StructStore.Data, Layer.OutCoupledStore.Data, Layer.PatternStore.Data, foreign).SaveSettings(file);
+                    Assert.Equal(1, Net.Answer("Error", DialogResult.OK, () => store.LoadSettings(file)));
+                    Assert.Same(Layer.WeightsStore.Weights, store.AllSettings.Weights);
                 }
             }
             finally
@@ -358,6 +402,16 @@ namespace Neocognitron.Tests
                 Net.Click(form, "btnRefresh_Click");
                 Assert.NotEqual(before, Net.Sum(ug.GetOArray()));
             }
+
+            // Generate makes an empty panel of the size in the box.
+            using (FormPanelEditor editor = new FormPanelEditor())
+            {
+                editor.Data = new double[3, 3];
+                Net.Field<TextBox>(editor, "txtLayerSize").Text = "5";
+                Net.Click(editor, "btnGenerate_Click");
+                editor.UpdateDataTable();
+                Assert.Equal(new double[5, 5], editor.Data);
+            }
         }
 
         [Fact]
@@ -376,6 +430,11 @@ namespace Neocognitron.Tests
 
                 Assert.Equal(0.5, Net.Stages(form)[0].Selectivity);
                 Assert.Equal(2, Net.Stages(form)[1].Selectivity);
+
+                // A box that holds no number keeps the stage's selectivity.
+                Net.Field<TextBox>(form, "tbSel1").Text = "a";
+                Net.Click(form, "btnRefresh_Click");
+                Assert.Equal(0.5, Net.Stages(form)[0].Selectivity);
                 Assert.NotEqual(Net.Sum(before), Net.Sum(Net.Stages(form)[0].GetOutputArrays()[2] as double[,]));
             }
         }

@@ -44,11 +44,9 @@ namespace Neocognitron.Tests
         public static void Reset()
         {
             Layer.WeightsStore.Weights = new Hashtable();
-            Layer.PatternStore.Data = new List<Pattern>();
-            Layer.OutCoupledStore.Data = null;
-            new StoreOutputCoupled();
-            Layer.StructStore.Data = null;
-            new StoreStructure();
+            Layer.PatternStore = new StorePatterns();
+            Layer.OutCoupledStore = new StoreOutputCoupled();
+            Layer.StructStore = new StoreStructure();
         }
 
         /// <summary>
@@ -77,6 +75,36 @@ namespace Neocognitron.Tests
             {
                 System.Windows.Forms.Application.Idle -= drive;
             }
+        }
+
+        /// <summary>
+        /// Runs anAction and answers aResult to each message box titled aTitle that it shows;
+        /// gives how many there were.
+        /// </summary>
+        public static int Answer(string aTitle, System.Windows.Forms.DialogResult aResult, Action anAction)
+        {
+            int count = 0;
+            EventHandler answer = delegate
+            {
+                foreach (System.Windows.Forms.Form f in new ArrayList(System.Windows.Forms.Application.OpenForms))
+                {
+                    if (f.Text == aTitle && f.Visible && f.DialogResult == System.Windows.Forms.DialogResult.None)
+                    {
+                        count++;
+                        f.DialogResult = aResult;
+                    }
+                }
+            };
+            System.Windows.Forms.Application.Idle += answer;
+            try
+            {
+                anAction();
+            }
+            finally
+            {
+                System.Windows.Forms.Application.Idle -= answer;
+            }
+            return count;
         }
 
         /// <summary>
@@ -146,18 +174,26 @@ namespace Neocognitron.Tests
 
         /// <summary>
         /// Train > Train: the Train button aRuns times, each after the training thread has ended,
-        /// then OK or Cancel. Gives the learning time that the dialog showed last.
+        /// then OK or Cancel. Gives the learning time that the dialog showed last. The dialog's
+        /// controls must change on the UI thread only.
         /// </summary>
         public static string Train(FormMain aForm, bool anOk, int aRuns = 1)
         {
             string time = null;
             WithDialog<FormTrain>(aForm, "mnuTrain_Click", delegate(FormTrain f)
             {
+                Thread ui = Thread.CurrentThread;
+                bool offThread = false;
+                EventHandler watch = delegate { offThread |= Thread.CurrentThread != ui; };
+                Field<System.Windows.Forms.Button>(f, "btnTrain").TextChanged += watch;
+                Field<System.Windows.Forms.TextBox>(f, "tbTime").TextChanged += watch;
                 for (int i = 0; i < aRuns; i++)
                 {
                     Click(f, "btnTrain_Click");
                     Assert.True(Field<Thread>(f, "trd").Join(60000));
+                    System.Windows.Forms.Application.DoEvents();
                 }
+                Assert.False(offThread);
                 time = Field<System.Windows.Forms.TextBox>(f, "tbTime").Text;
                 Click(f, anOk ? "btnOK_Click" : "btnCancel_Click");
             });

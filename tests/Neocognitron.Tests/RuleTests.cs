@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using Neocognitron;
 using Xunit;
@@ -110,6 +111,12 @@ namespace Neocognitron.Tests
                 info.CurrentWeightID = us.LayersFullWeightIdList[9];
                 Assert.Equal("Weights A  Uc1[9] --> Us2[3]", info.Text);
             }
+
+            // A list whose first entry is no table paints an empty form.
+            using (FormInfoValues list = new FormInfoValues(new ArrayList { 1.0 }, new List<string> { "b" }, Layer.CustomColors.blue))
+            using (Bitmap bmp = new Bitmap(50, 50))
+            using (Graphics g = Graphics.FromImage(bmp))
+                Net.Call(list, "OnPaint", new System.Windows.Forms.PaintEventArgs(g, new Rectangle(0, 0, 50, 50)));
         }
     }
 }
