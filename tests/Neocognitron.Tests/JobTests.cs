@@ -178,16 +178,23 @@ namespace Neocognitron.Tests
                 Net.Click(dlg, "btnNew_Click");
                 Assert.Equal(1, Net.Answer("Warning", DialogResult.Yes, () => Net.Click(dlg, "btnClearList_Click")));
                 Net.Click(dlg, "btnNew_Click");
-                Assert.Single(dlg.Data);
+                Net.Click(dlg, "btnNew_Click");
+                Assert.Equal(2, dlg.Data.Count);
                 // A row added in the grid itself, and a class index that is no number.
+                dlg.Show();
+                DataGrid grid = Net.Field<DataGrid>(dlg, "dataGrid1");
+                grid.CurrentCell = new DataGridCell(2, 1);
+                TextBox name = ((DataGridTextBoxColumn)grid.TableStyles[0].GridColumnStyles[1]).TextBox;
+                name.Text = "x";
+                grid.CurrentCell = new DataGridCell(0, 1);
                 DataTable table = Net.Field<DataSet>(dlg, "ds").Tables["Patterns"];
-                table.Rows.Add(table.NewRow());
                 Assert.Throws<ArgumentException>(() => table.Rows[0]["Class Index:"] = "a");
                 Net.Click(dlg, "btnOk_Click");
             }
-            Assert.Equal(2, Layer.PatternStore.Data.Count);
-            Assert.Equal(0, Layer.PatternStore.Data[1].ClassIndex);
-            Assert.Equal(new double[29, 29], Layer.PatternStore.Data[1].Data);
+            Assert.Equal(3, Layer.PatternStore.Data.Count);
+            Assert.Equal("x", Layer.PatternStore.Data[2].Name);
+            Assert.True(Layer.PatternStore.Data[2].TrainingSet);
+            Assert.Equal(new double[29, 29], Layer.PatternStore.Data[2].Data);
 
             // Patterns whose IDs are not in row order are numbered anew.
             Layer.PatternStore.Data.Reverse();
@@ -196,7 +203,7 @@ namespace Neocognitron.Tests
                 Net.Click(dlg, "btnNew_Click");
                 Net.Click(dlg, "btnOk_Click");
             }
-            Assert.Equal(new[] { 0, 1, 2 }, Layer.PatternStore.Data.ConvertAll(p => p.ID));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Layer.PatternStore.Data.ConvertAll(p => p.ID));
         }
 
         [Fact]
