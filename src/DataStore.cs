@@ -63,9 +63,9 @@ namespace Neocognitron
                 bf.Binder = new FormPatternDlg.PatternBinder(); // only the types a project holds
                 m_settings = (HeaderStore)bf.Deserialize(reader); // Deserialize an HeaderStore
             }
-            catch (SerializationException) // if the file does not contain (or contain wrong format) of 
-                                           // the HeaderStore, information
+            catch (System.Exception e) when (e is SerializationException || e is System.InvalidCastException)
             {
+                // if the file does not contain (or contain wrong format) of the HeaderStore, information
                 string msg = "Bad file format!";
                 MessageBox.Show(msg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, 
                                 MessageBoxDefaultButton.Button1);

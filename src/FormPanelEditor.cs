@@ -45,20 +45,14 @@ namespace Neocognitron
 
         void btnGenerate_Click(object sender, EventArgs e)
         {
-        	// No data: GeneratePanel fills the panel of the new size with zeros.
-        	m_DataTable = null;
+        	m_DataTable = new double[m_LayerSize, m_LayerSize];
             GeneratePanel();
         }
         
         private void GeneratePanel()
         {
         	m_LayerSizeOld = m_LayerSize;
-        	if (!int.TryParse(txtLayerSize.Text, out m_LayerSize))
-        	{
-        		MessageBox.Show("The size of a Layer must be a whole number", "Warrning");
-        		txtLayerSize.Text = Convert.ToString(m_LayerSizeOld);
-        		m_LayerSize = m_LayerSizeOld;
-        	}
+        	m_LayerSize = Convert.ToInt32(txtLayerSize.Text);
         	
         	if (m_LayerSize > KMaxLayerSize)
             {
@@ -283,6 +277,11 @@ namespace Neocognitron
 						++lineIndex;
 					}
 				}
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentOutOfRangeException)
+			{
+				// A first line that is no size, or more rows or values than the panel holds.
+				MessageBox.Show("Bad file format!", "Error");
 			}
 			finally
 			{

@@ -238,7 +238,16 @@ namespace Neocognitron
 			// Show the Dialog.  
 			if (openFileDialog1.ShowDialog() != DialogResult.Cancel)
 			{
-        LoadPatterns(openFileDialog1.FileName);
+        try
+        {
+          LoadPatterns(openFileDialog1.FileName);
+        }
+        catch (Exception ex) when (ex is System.Runtime.Serialization.SerializationException || ex is InvalidCastException)
+        {
+          // A file that holds no pattern list leaves the list as it was.
+          MessageBox.Show("Bad file format!", "Error");
+          return;
+        }
         this.Text = "Training Patterns - " + openFileDialog1.FileName;
 			}
 			else

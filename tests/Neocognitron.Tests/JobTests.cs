@@ -327,6 +327,11 @@ namespace Neocognitron.Tests
                     new DataStore(Layer.StructStore.Data, Layer.OutCoupledStore.Data, Layer.PatternStore.Data, foreign).SaveSettings(file);
                     Assert.Equal(1, Net.Answer("Error", DialogResult.OK, () => store.LoadSettings(file)));
                     Assert.Same(Layer.WeightsStore.Weights, store.AllSettings.Weights);
+                    // So is a pattern file.
+                    using (FormPatternDlg dlg = new FormPatternDlg())
+                        dlg.SavePatterns(file);
+                    Assert.Equal(1, Net.Answer("Error", DialogResult.OK, () => store.LoadSettings(file)));
+                    Assert.Same(Layer.WeightsStore.Weights, store.AllSettings.Weights);
                 }
             }
             finally
@@ -410,14 +415,25 @@ namespace Neocognitron.Tests
                 Assert.NotEqual(before, Net.Sum(ug.GetOArray()));
             }
 
-            // Generate makes an empty panel of the size in the box.
-            using (FormPanelEditor editor = new FormPanelEditor())
+            // Open refuses a file whose first line is no size, or that has more rows than the panel.
+            string file = Path.GetTempFileName();
+            try
             {
-                editor.Data = new double[3, 3];
-                Net.Field<TextBox>(editor, "txtLayerSize").Text = "5";
-                Net.Click(editor, "btnGenerate_Click");
-                editor.UpdateDataTable();
-                Assert.Equal(new double[5, 5], editor.Data);
+                using (FormPanelEditor editor = new FormPanelEditor())
+                {
+                    editor.Data = new double[1, 1];
+                    foreach (string text in new[] { "a\n", "1\n{2, },\n{3, },\n" })
+                    {
+                        File.WriteAllText(file, text);
+                        Assert.Equal(1, Net.Answer("Error", DialogResult.OK, () => Net.Call(editor, "OpenDataFile", file)));
+                    }
+                    editor.UpdateDataTable();
+                    Assert.Equal(2, editor.Data[0, 0]);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
 
