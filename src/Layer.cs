@@ -350,7 +350,7 @@ namespace Neocognitron
 			{
 				throw new ArgumentException("Error in Layer.GetPrevStageSize()");
 			}
-			LayerSruct aSruct = (LayerSruct) Layer.StructStore.Data[index];
+			LayerSruct aSruct = Layer.StructStore.Data[index];
 			// initNumber of that entry sets how many input planes feed this Us panel.
 			return aSruct.initNumber;
 		}

@@ -94,7 +94,7 @@ namespace Neocognitron
                 {
                     for (int idx = 0; idx < this.m_listUsPanels.Count; idx++)
                     {
-                        LayerUs aLayerUs = (LayerUs)m_listUsPanels[idx];
+                        LayerUs aLayerUs = m_listUsPanels[idx];
                         aLayerUs.Selectivity = value;
                     }
                 }
@@ -253,7 +253,7 @@ namespace Neocognitron
 			m_OutputArrays = new ArrayList();
 			for (int idx = 0; idx < m_listUcPanels.Count; idx++)
 			{
-				LayerUc aLayerUc = (LayerUc)m_listUcPanels[idx];
+				LayerUc aLayerUc = m_listUcPanels[idx];
 				double[,]  dd = aLayerUc.GetOArray();
 				m_OutputArrays.Add(dd);
 			}
@@ -275,7 +275,7 @@ namespace Neocognitron
 
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				aLayerUs.SetIValue(m_InputArrays);
 				aLayerUs.Uv = m_panelUv.GetOArray();
 				aLayerUs.ComputeLayer();
@@ -294,8 +294,8 @@ namespace Neocognitron
 
 			for (int panelIdx = 0; panelIdx < m_listUcPanels.Count; panelIdx++)
 			{
-				LayerUc aLayerUc = (LayerUc)m_listUcPanels[panelIdx];
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUc aLayerUc = m_listUcPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				
 				if (aLayerUc != null && aLayerUs != null)
 				{
@@ -329,7 +329,7 @@ namespace Neocognitron
 			}
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				if (aLayerUs != null)
 				{
 					int panelNum = Layer.OutCoupledStore.Data[panelIdx];
@@ -340,7 +340,7 @@ namespace Neocognitron
 			for (int panelIdx = 0; panelIdx < m_listUcPanels.Count; panelIdx++)
 			{
 				ArrayList tarr = ty[panelIdx] as ArrayList;
-				LayerUc aLayerUc = (LayerUc)m_listUcPanels[panelIdx];
+				LayerUc aLayerUc = m_listUcPanels[panelIdx];
 				aLayerUc.SetIValue(tarr);
 				aLayerUc.ComputeLayer();
 			}
@@ -361,13 +361,13 @@ namespace Neocognitron
 			
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				aLayerUs.Draw(gr, scrollOffset);
 			}
 
 			for (int panelIdx = 0; panelIdx < m_listUcPanels.Count; panelIdx++)
 			{
-				LayerUc aLayerUc = (LayerUc)m_listUcPanels[panelIdx];
+				LayerUc aLayerUc = m_listUcPanels[panelIdx];
 				aLayerUc.Draw(gr, scrollOffset);
 			}
 		}
@@ -401,7 +401,7 @@ namespace Neocognitron
 			
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				if (aLayerUs.Contains(x, y))
 				{
 					if (r)
@@ -420,7 +420,7 @@ namespace Neocognitron
 
 			for (int panelIdx = 0; panelIdx < m_listUcPanels.Count; panelIdx++)
 			{
-				LayerUc aLayerUc = (LayerUc)m_listUcPanels[panelIdx];
+				LayerUc aLayerUc = m_listUcPanels[panelIdx];
 				if (aLayerUc.Contains(x, y))
 				{
 					if (r)
@@ -446,7 +446,7 @@ namespace Neocognitron
 		{
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
-				LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUs = m_listUsPanels[panelIdx];
 				aLayerUs.ClearABWeights();
 			}
 		}
@@ -480,7 +480,7 @@ namespace Neocognitron
 
 			for (int panelIdx = 0; panelIdx < m_UsCount; panelIdx++)
 			{
-				LayerUs aLayerUsPanel = (LayerUs)m_listUsPanels[panelIdx];
+				LayerUs aLayerUsPanel = m_listUsPanels[panelIdx];
 				if (aLayerUsPanel != null)
 				{
 					newRect = aLayerUsPanel.ClientRect;
@@ -490,7 +490,7 @@ namespace Neocognitron
 			}
 			for (int panelIdx = 0; panelIdx < m_UcCount; panelIdx++)
 			{
-				LayerUc aLayerUcPanel = (LayerUc)m_listUcPanels[panelIdx];
+				LayerUc aLayerUcPanel = m_listUcPanels[panelIdx];
 				if (aLayerUcPanel != null)
 				{
 					newRect = aLayerUcPanel.ClientRect;
@@ -527,7 +527,7 @@ namespace Neocognitron
 			if (aPanelIdx >= m_listUsPanels.Count)
 				return false;
 
-			LayerUs aLayerUsPanel = (LayerUs)m_listUsPanels[aPanelIdx];
+			LayerUs aLayerUsPanel = m_listUsPanels[aPanelIdx];
 			if (aLayerUsPanel == null)
 			{
 				return false;
@@ -540,7 +540,7 @@ namespace Neocognitron
 			if (aPanelIdx >= m_listUcPanels.Count)
 				return false;
 
-			LayerUc aLayerUcPanel = (LayerUc)m_listUcPanels[aPanelIdx];
+			LayerUc aLayerUcPanel = m_listUcPanels[aPanelIdx];
 			if (aLayerUcPanel == null)
 			{
 				return false;
@@ -554,7 +554,7 @@ namespace Neocognitron
 			if (aPanelIdx >= m_listUsPanels.Count)
 				return;
 
-			LayerUs aLayerUsPanel = (LayerUs)m_listUsPanels[aPanelIdx];
+			LayerUs aLayerUsPanel = m_listUsPanels[aPanelIdx];
 			if (aLayerUsPanel == null)
 			{
 				return;
@@ -608,7 +608,7 @@ namespace Neocognitron
 			if (aPanelIndex >= m_listUsPanels.Count)
 				return;
 
-			LayerUs aLayerUsPanel = (LayerUs)m_listUsPanels[aPanelIndex];
+			LayerUs aLayerUsPanel = m_listUsPanels[aPanelIndex];
 			if (aLayerUsPanel == null)
 			{
 				return;
@@ -636,12 +636,12 @@ namespace Neocognitron
 				// panelIdx is not checked here; it must be a valid index into the matching list.
 				case Layer.LayerType.Us:
 				{
-					LayerUs aLayerUs = (LayerUs)m_listUsPanels[panelIdx];
+					LayerUs aLayerUs = m_listUsPanels[panelIdx];
 					return aLayerUs.ClientRect;
 				}
 				case Layer.LayerType.Uc:
 				{
-					LayerUc aLayerUc = (LayerUc)m_listUcPanels[panelIdx];
+					LayerUc aLayerUc = m_listUcPanels[panelIdx];
 					return aLayerUc.ClientRect;
 				}
 				default:
