@@ -31,8 +31,8 @@ namespace Neocognitron
 		private System.Collections.ArrayList m_InputArrays;
 		private System.Collections.ArrayList m_OutputArrays;
 
-		private LayerUs myUs1;
-		private LayerUc myUc1;
+		private LayerUs m_lastUs;
+		private LayerUc m_lastUc;
 
 		private int m_IndexLayer = 1;
 		private int m_pixelSizeOfPanels = 2;
@@ -171,8 +171,7 @@ namespace Neocognitron
 			// The Uv panel sits at the bottom of the stage, one panel height (cells × pixel size)
 			// above ClientRect.Bottom.
 			Point loc;
-			Rectangle r = ClientRect;
-			loc = new Point(r.Location.X, 
+			loc = new Point(ClientRect.Location.X, 
 							ClientRect.Bottom - m_UvUsSize * m_pixelSizeOfPanels);
 
 			m_panelUv = new LayerUv(loc, 
@@ -188,51 +187,48 @@ namespace Neocognitron
 		private void InitLayersUs(int aPanelIndex)
 		{
 			Point loc;
-			Rectangle r = ClientRect;
 			// Rows stack upward from the bottom, one row per panel index, each 15 px taller than
 			// the Uv panel. With a 42 px Uv panel, panel 0 is at Bottom-104 and panel 1 at
 			// Bottom-161.
-			loc = new Point(r.Location.X, 
+			loc = new Point(ClientRect.Location.X, 
 							(ClientRect.Bottom - 
 							(15 + m_panelUv.ClientRect.Height) * (aPanelIndex + 2)) + 10);
 
-			// myUs1 is left pointing at the last Us panel built; InitLayersUc and GetDWeights rely
-			// on it.
-			myUs1 = new LayerUs(loc, 
+			// m_lastUs is left pointing at the last Us panel built, which InitLayersUc reads.
+			m_lastUs = new LayerUs(loc, 
 									m_UvUsSize, 
 									m_IndexLayer, aPanelIndex);
-			myUs1.PixelSize = m_pixelSizeOfPanels;
-			myUs1.WeightSize = m_UvUsWSize;
+			m_lastUs.PixelSize = m_pixelSizeOfPanels;
+			m_lastUs.WeightSize = m_UvUsWSize;
 
-			myUs1.Uv = m_panelUv.GetOArray();
-			myUs1.setUc();
-			m_listUsPanels.Add(myUs1);
+			m_lastUs.Uv = m_panelUv.GetOArray();
+			m_lastUs.setUc();
+			m_listUsPanels.Add(m_lastUs);
 		}
 
 		//////////////////////////////////////////////////////////////////////////
 		private void InitLayersUc(int aPanelIndex)
 		{
 			Point loc;
-			Rectangle r = ClientRect;
 			// A Uc panel shares the row of the Us panel with the same index and sits 38 px to the
 			// right of the Us column.
-			loc = new Point(r.Location.X + myUs1.ClientRect.Width + 38, 
+			loc = new Point(ClientRect.Location.X + m_lastUs.ClientRect.Width + 38, 
 							(ClientRect.Bottom - 
 							(15 + m_panelUv.ClientRect.Height) * (aPanelIndex + 2)) + 10);
 
-			myUc1 = new LayerUc(loc, 
+			m_lastUc = new LayerUc(loc, 
 									m_UcSize, 
 									m_IndexLayer, aPanelIndex);
-			myUc1.PixelSize = m_pixelSizeOfPanels;
-			myUc1.WeightSize = m_UcWSize;
+			m_lastUc.PixelSize = m_pixelSizeOfPanels;
+			m_lastUc.WeightSize = m_UcWSize;
 
 			// At build time every Uc panel is wired to the last created Us panel; SetInputArrays
 			// rewires each Uc to its own Us or group before computing.
 			ArrayList aArrayList = new ArrayList();
-			aArrayList.Add(myUs1.GetOArray());
-			myUc1.SetIValue(aArrayList);
-			myUc1.setUs();
-			m_listUcPanels.Add(myUc1);
+			aArrayList.Add(m_lastUs.GetOArray());
+			m_lastUc.SetIValue(aArrayList);
+			m_lastUc.setUs();
+			m_listUcPanels.Add(m_lastUc);
 		}
 		
 		//////////////////////////////////////////////////////////////////////////
@@ -254,8 +250,7 @@ namespace Neocognitron
 			for (int idx = 0; idx < m_listUcPanels.Count; idx++)
 			{
 				LayerUc aLayerUc = m_listUcPanels[idx];
-				double[,]  dd = aLayerUc.GetOArray();
-				m_OutputArrays.Add(dd);
+				m_OutputArrays.Add(aLayerUc.GetOArray());
 			}
 			return m_OutputArrays;
 		}
@@ -299,9 +294,8 @@ namespace Neocognitron
 				
 				if (aLayerUc != null && aLayerUs != null)
 				{
-					double[,] dd = aLayerUs.GetOArray();
 					System.Collections.ArrayList aArrayList = new ArrayList();
-					aArrayList.Add(dd);
+					aArrayList.Add(aLayerUs.GetOArray());
 					aLayerUc.SetIValue(aArrayList);
 					aLayerUc.ComputeLayer();
 				}
@@ -321,11 +315,11 @@ namespace Neocognitron
 			}
 			// One list per Uc panel, so a Uc that no Us maps to still receives an empty input
 			// list.
-			ArrayList ty = new ArrayList();
+			ArrayList ucInputs = new ArrayList();
 			for (int idx = 0; idx < m_listUcPanels.Count; idx++)
 			{
-				ArrayList tarr = new ArrayList();
-				ty.Add(tarr);
+				ArrayList inputs = new ArrayList();
+				ucInputs.Add(inputs);
 			}
 			for (int panelIdx = 0; panelIdx < m_listUsPanels.Count; panelIdx++)
 			{
@@ -333,15 +327,15 @@ namespace Neocognitron
 				if (aLayerUs != null)
 				{
 					int panelNum = Layer.OutCoupledStore.Data[panelIdx];
-					ArrayList arr = ty[panelNum] as ArrayList;
-					arr.Add(aLayerUs.GetOArray());
+					ArrayList inputs = ucInputs[panelNum] as ArrayList;
+					inputs.Add(aLayerUs.GetOArray());
 				}
 			}
 			for (int panelIdx = 0; panelIdx < m_listUcPanels.Count; panelIdx++)
 			{
-				ArrayList tarr = ty[panelIdx] as ArrayList;
+				ArrayList inputs = ucInputs[panelIdx] as ArrayList;
 				LayerUc aLayerUc = m_listUcPanels[panelIdx];
-				aLayerUc.SetIValue(tarr);
+				aLayerUc.SetIValue(inputs);
 				aLayerUc.ComputeLayer();
 			}
 		}
@@ -582,7 +576,7 @@ namespace Neocognitron
 		{
 			// Reads the weights of the last built Uc panel, and falls back to a zero matrix sized
 			// from the Uv panel.
-			double[,] D = WeightsStore.GetDataOfItem(myUc1.LayersFullWeightId);
+			double[,] D = WeightsStore.GetDataOfItem(m_lastUc.LayersFullWeightId);
 			if (D == null)
 			{
 				String mess = "You don't set D-weights for all Uc panels!";

@@ -54,12 +54,12 @@ namespace Neocognitron
       WeightID dataId = new WeightID(aWeightId);
 
       // retrieves the weights.
-      object e = weights[dataId];
-      if (e != null)
+      object obj = weights[dataId];
+      if (obj != null)
       {
-        WeightData speedLimit = (WeightData) e;
+        WeightData data = (WeightData) obj;
         // set weights to zero.
-        speedLimit.ClearData();
+        data.ClearData();
       }
     }
 
@@ -216,8 +216,8 @@ namespace Neocognitron
       object obj = weights[dataId];
       if (obj != null)
       {
-        WeightData object1 = (WeightData) obj;
-        object1.Data = aNewData;
+        WeightData data = (WeightData) obj;
+        data.Data = aNewData;
         return true;
       }
       else
@@ -238,8 +238,8 @@ namespace Neocognitron
       object obj = weights[dataId];
       if (obj != null)
       {
-        WeightData object1 = (WeightData) obj;
-        object1.DataWeightB = aNewData;
+        WeightData data = (WeightData) obj;
+        data.DataWeightB = aNewData;
         return true;
       }
       else
