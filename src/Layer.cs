@@ -124,7 +124,7 @@ namespace Neocognitron
 		public abstract void SetIValue(List<double> anInput);
 		public abstract void SetIValue(ArrayList anInput1, List<double> anInput2);
 
-		#region see2
+		#region Output values
 		public abstract double[,] GetOArray();
 		public abstract List<double> GetOValue();
 
@@ -238,7 +238,7 @@ namespace Neocognitron
 			//write size of data = 19 (for example)
 			int n = (int) Math.Sqrt(aData.Count);
 			fw.WriteLine(n);
-			double i;
+			double value;
 			for (int k = 0; k < n; ++k)
 			{
 				fw.Write("{");
@@ -246,12 +246,12 @@ namespace Neocognitron
 				{
 					// Items are unboxed as double, so the list must hold boxed doubles, not ints
 					// or floats.
-					i = (double) aData[j + k*n];
+					value = (double) aData[j + k*n];
 					// Zero is written as "0.0" so it reads as a floating-point literal.
-					if (i == 0)
+					if (value == 0)
 						fw.Write("0.0" + ", ");
 					else
-						fw.Write(i.ToString() + ", ");
+						fw.Write(value.ToString() + ", ");
 				}
 				fw.WriteLine("},");
 			}
@@ -276,7 +276,7 @@ namespace Neocognitron
 		}
 		#endregion
 		
-		#region see2
+		#region Weight ids
 		public FullWeightId[] LayersFullWeightIdList
 		{
 			get {return m_ListOfFullWeightIds;}
@@ -318,7 +318,7 @@ namespace Neocognitron
 
 			// One id per plane of the previous stage: fromIndex runs 0..aSize-1, toIndex is this
 			// panel.
-			FullWeightId[] alist1 = new FullWeightId[aSize];
+			FullWeightId[] idList = new FullWeightId[aSize];
 			for (int i = 0 ; i < aSize ; i++)
 			{
 				FullWeightId aFullWeightId = new FullWeightId();
@@ -332,9 +332,9 @@ namespace Neocognitron
 				aFullWeightId.fromIndex = i; 
 				aFullWeightId.toIndex = m_IndexPanel;
 
-				alist1[i] = aFullWeightId;
+				idList[i] = aFullWeightId;
 			}
-			return alist1;
+			return idList;
 		}
 		
 		private int GetPrevStageSize()

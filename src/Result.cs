@@ -9,7 +9,7 @@ namespace Neocognitron
 {
 	public class Result : System.Windows.Forms.Form
 	{
-		#region Wss visual elements
+		#region Visual elements
 		private System.Windows.Forms.DataGrid dataGrid1;
 		private System.Windows.Forms.Button btnDone;
 		private System.ComponentModel.IContainer components;
