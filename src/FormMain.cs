@@ -930,22 +930,22 @@ namespace Neocognitron
       InitLayerUG0();
       InitLayerUG1();
 
-      int x1= 20;
-      Rectangle rect = new Rectangle(new Point(300, x1 + 15), new Size(118, 628));
+      int top = 20;
+      Rectangle rect = new Rectangle(new Point(300, top + 15), new Size(118, 628));
       if (rect.Height > this.AutoScrollMinSize.Height)
         this.AutoScrollMinSize = new Size(this.AutoScrollMinSize.Width, rect.Height+50);
       // задание первого Stage
       myStage1 = new Stage(rect, 1, 10, 10, 21, 19, 5, 3, 2);
       myStage1.ContaxtMenuHandler = this;
 
-      rect = new Rectangle(new Point(450, x1 + 15), new Size(100, 661));
+      rect = new Rectangle(new Point(450, top + 15), new Size(100, 661));
       if (rect.Height > this.AutoScrollMinSize.Height)
         this.AutoScrollMinSize = new Size(this.AutoScrollMinSize.Width, rect.Height + 50);
       // задание второго Stage
       myStage2 = new Stage(rect, 2, 21, 21, 15, 13, 5, 3, 1);
       myStage2.ContaxtMenuHandler = this;
 
-      rect = new Rectangle(new Point(560, x1 + 15), new Size(100, 301));
+      rect = new Rectangle(new Point(560, top + 15), new Size(100, 301));
       if (rect.Height > this.AutoScrollMinSize.Height)
         this.AutoScrollMinSize = new Size(this.AutoScrollMinSize.Width, rect.Height + 50);
       // задание третьего Stage
@@ -1491,27 +1491,25 @@ namespace Neocognitron
 
     private void OnStageResize()
     {
-      int maxWidth = 0;
+      int maxHeight = 0;
 
       if (m_Stages == null)
       {
-        Rectangle rc = myStage1.ClientRect;
-        maxWidth = Math.Max(Math.Max(rc.Height, myStage2.ClientRect.Height), myStage3.ClientRect.Height);
+        maxHeight = Math.Max(Math.Max(myStage1.ClientRect.Height, myStage2.ClientRect.Height), myStage3.ClientRect.Height);
       }
       else
       {
-        maxWidth = 0;
+        maxHeight = 0;
         for (int i = 0; i < m_Stages.Count; i++)
         {
           Stage stage = m_Stages[i];
           if (stage != null)
-            maxWidth = Math.Max(maxWidth, stage.ClientRect.Height);
+            maxHeight = Math.Max(maxHeight, stage.ClientRect.Height);
         }
       }
       
-      // Despite its name maxWidth holds the tallest stage height, which sets the vertical scroll
-      // range with a 50 px margin.
-      AutoScrollMinSize = new Size(AutoScrollMinSize.Width, maxWidth + 50);
+      // The tallest stage sets the vertical scroll range with a 50 px margin.
+      AutoScrollMinSize = new Size(AutoScrollMinSize.Width, maxHeight + 50);
     }
 
     private void mnuResult_Click(object sender, EventArgs e)
