@@ -326,17 +326,17 @@ namespace Neocognitron
     /// </summary>
     private void UpdatePrimaryKeys(DataGrid dataGrid)
     {
-      System.Data.DataSet dt = (System.Data.DataSet) dataGrid.DataSource;
-      System.Data.DataTable unit = dt.Tables["Patterns"];
+      System.Data.DataSet dataSet = (System.Data.DataSet) dataGrid.DataSource;
+      System.Data.DataTable table = dataSet.Tables["Patterns"];
       // The unique ID is checked once all rows have their new IDs.
-      unit.BeginLoadData();
-      for(int i=0;i<unit.Rows.Count;++i)
+      table.BeginLoadData();
+      for(int i=0;i<table.Rows.Count;++i)
       {
-        System.Data.DataRow row = unit.Rows[i];
+        System.Data.DataRow row = table.Rows[i];
         if (row["ID:"] != null)
           row["ID:"] = i;
       }
-      unit.EndLoadData();
+      table.EndLoadData();
     }
     #endregion
 
@@ -351,11 +351,11 @@ namespace Neocognitron
     {
       if (Layer.StructStore.Data == null)
         throw new System.NullReferenceException();
-      LayerSruct store = Layer.StructStore.Data[0];
-      if (store == null)
+      LayerSruct u0Struct = Layer.StructStore.Data[0];
+      if (u0Struct == null)
         throw new System.NullReferenceException();
 
-      int size = store.sizeOfPlane;
+      int size = u0Struct.sizeOfPlane;
       double [,] result = new double [size,size];
       return result;
     }
@@ -550,16 +550,15 @@ namespace Neocognitron
       // The list is drawn as a square: 841 values give a 29x29 grid.
       int size = (int) Math.Sqrt(m_CurrentPattern.Count);
 
-      Size sep = new Size(0,0);
+      Size scrollOffset = new Size(0,0);
       Neocognitron.Layer.CustomColors color = Neocognitron.Layer.CustomColors.green;
       TableSmall table = new TableSmall(size,size,m_CurrentPattern,false,true);
       int aCellSize;
-      System.Drawing.Point p11 = gbTrainingPatterns.Location;
       // The cell size fills the width left of the group box, less 10 pixels: at X 186 and size 29
       // each cell is 6 pixels.
-      aCellSize = (p11.X-10)/size;
+      aCellSize = (gbTrainingPatterns.Location.X-10)/size;
 
-      table.DrawTable(gr,sep,color, 0, gbTrainingPatterns.Location.Y, aCellSize);
+      table.DrawTable(gr,scrollOffset,color, 0, gbTrainingPatterns.Location.Y, aCellSize);
 
       // Mouse clicks in this square open the pattern editor.
       m_patternRegion = new Rectangle(0,gbTrainingPatterns.Location.Y,aCellSize*size,aCellSize*size);

@@ -84,8 +84,8 @@ namespace Neocognitron
                 Stage curStage = myStages[ i ];
                 if( curStage == null )
                     continue;
-                double[,] curWeight2 = curStage.GetCWeights();
-                if( IsEmptyArray( curWeight2 ) )
+                double[,] cWeights = curStage.GetCWeights();
+                if( IsEmptyArray( cWeights ) )
                 {
                     string msgStr = "You don't set C-weights for all Uv panels! Missing C-weights for stage: " + i;
                     MessageBox.Show( msgStr, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1 );
@@ -93,8 +93,8 @@ namespace Neocognitron
                     return; 
                 }
 
-                double[,]curWeight1 = curStage.GetDWeights();
-                if( IsEmptyArray( curWeight1 ) )
+                double[,] dWeights = curStage.GetDWeights();
+                if( IsEmptyArray( dWeights ) )
                 {
                     string msgStr = "You don't set D-weights for all Uc panels! Missing D-weights for stage: " + i;
                     MessageBox.Show( msgStr, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1 );
